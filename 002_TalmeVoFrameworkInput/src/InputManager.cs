@@ -12,6 +12,7 @@ namespace TalmeVo.Framework.Input
     public sealed class InputManager : GameComponent
     {
         private const int _maximumInputs = 4;
+        private const int _bufferLength = 16;
 
         private static readonly Buttons[] _buttonsOptions = new Buttons[] {
             Buttons.A, Buttons.B,
@@ -52,7 +53,7 @@ namespace TalmeVo.Framework.Input
             _buttonBuffers = new Dictionary<int, List<Buttons>>();
             for (int i = 0; i < _maximumInputs; ++i)
             {
-                _buttonBuffers.Add(i, new List<Buttons>());
+                _buttonBuffers.Add(i, new List<Buttons>(_bufferLength));
             }
 
             _lastInputTime = new TimeSpan();
@@ -147,8 +148,8 @@ namespace TalmeVo.Framework.Input
                         }
                         else
                         {
-                            // Capacity grows as items are added, so this trim applies only when
-                            // Add would reallocate. It does not enforce a fixed length.
+                            // The buffer is made with a fixed capacity, so a full buffer drops
+                            // its oldest entry and never grows.
                             if (buffer.Count == buffer.Capacity &&
                                 buffer.Count != 0)
                             {
@@ -848,7 +849,7 @@ namespace TalmeVo.Framework.Input
         public static bool CheckSequence(ButtonSequence sequence,
             PlayerIndex? player, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
+            playerIndex = player ?? PlayerIndex.One;
             
             if (_instance == null)
             {

@@ -99,6 +99,8 @@ namespace TalmeVo.Framework.Audio {
 		private static List<SoundEffectInstance> _tempInstances = new List<SoundEffectInstance>();
 		// (field) Dictionary mapping String objects to SoundEffect objects.
 		private Dictionary<string, SoundEffect> _soundEffectList;
+		// (field) List of the AudioEmitterComponents registered with the AudioManager.
+		private static List<AudioEmitterComponent> _emitterComponents = new List<AudioEmitterComponent>();
 
 
 
@@ -239,6 +241,15 @@ namespace TalmeVo.Framework.Audio {
 
 
 		// STATIC METHODS
+
+		// (method) Registers an AudioEmitterComponent with the AudioManager, once.
+		public static void AddEmitterComponent(AudioEmitterComponent emitterComponent) {
+			if( !_emitterComponents.Contains( emitterComponent ) ) {
+				_emitterComponents.Add( emitterComponent );
+			}
+
+			return;
+		}
 
 		// (method) Returns a bool depending on whether the SoundEffect is successfully added.
 		public static bool AddSoundEffect(string name, SoundEffect soundEffect) {
@@ -408,6 +419,16 @@ namespace TalmeVo.Framework.Audio {
 			return false;
 		}
 
+		// Plays the specified SoundEffect at full volume, normal pitch and centred.
+		public static bool Play(string name) {
+			return Play( name, 1.0f, 0.0f, 0.0f );
+		}
+
+		// Plays the specified SoundEffect at the given volume, normal pitch and centred.
+		public static bool Play(string name, float volume) {
+			return Play( name, volume, 0.0f, 0.0f );
+		}
+
 		// Plays the specified SoundEffect with the given volume, pitch and panning.
 		public static bool Play(string name, float volume, float pitch, float pan) {
 			if( _instance == null ) {
@@ -447,6 +468,13 @@ namespace TalmeVo.Framework.Audio {
 			}
 
 			return false;
+		}
+
+		// (method) Unregisters an AudioEmitterComponent from the AudioManager.
+		public static void RemoveEmitterComponent(AudioEmitterComponent emitterComponent) {
+			_emitterComponents.Remove( emitterComponent );
+
+			return;
 		}
 
 		// (method) Returns a bool depending on whether the SoundEffect was successfully removed.

@@ -3,9 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using TalmeVo.Framework;
-using TalmeVo.Framework.Collision;
 using TalmeVo.Framework.Graphics.Primitives;
-using TalmeVo.Framework.Graphics.V3D;
 
 namespace RAD_Infinitum
 {

@@ -11,7 +11,6 @@ using TalmeVo.Framework.ScreenManagement;
 
 using RAD_Infinitum.Screens;
 
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
 
 namespace RAD_Infinitum

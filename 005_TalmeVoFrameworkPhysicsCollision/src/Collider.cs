@@ -10,6 +10,26 @@ using TalmeVo.Framework.Interfaces;
 
 namespace TalmeVo.Framework.Physics.Collision
 {
+	/// <summary>
+	/// Raised with the collider and the other collider it involves.
+	/// </summary>
+	public delegate void ColliderEventHandler(Collider collider, Collider other);
+
+	/// <summary>
+	/// Coarse role tag for colliders. CollisionManager groups colliders by the tag's value and
+	/// tests NonPlayer against NonPlayer, Wall, Enemy and Trigger, Wall against Enemy and Trigger,
+	/// and Enemy against Trigger; the other names share those values. The game's Friendly ships
+	/// and shots are in the Wall group, so they meet Enemy drones and bolts and everything in the
+	/// Trigger group (Environment, EnemyCapital, EnemyCruiser and General waypoints) but not each
+	/// other.
+	/// </summary>
+	public enum IFFTag
+	{
+		Wall = 0, Enemy = 1, NonPlayer = 2, Trigger = 3,
+		Friendly = Wall, Environment = Trigger, EnemyCapital = Trigger, EnemyCruiser = Trigger,
+		Friend = Friendly, Foe = Enemy, Obstacle = Trigger, General = Trigger
+	}
+
     /// <summary>
     /// Base for every collider component. Each frame, the collision pass reports overlaps through
     /// RequestEvent and Update turns them into enter, stay and exit events, so the pass has to run
@@ -37,6 +57,10 @@ namespace TalmeVo.Framework.Physics.Collision
         /// Keeps track of all other collidable objects that are currently colliding this collider.
         /// </summary>
         protected List<Collider> _previousCollisionList;
+        /// <summary>
+        /// The CollisionManager pass whose results this collider last turned into events.
+        /// </summary>
+        private int _lastPass;
         /// <summary>
         /// Determines if the collider is static (never collides).
         /// </summary>
@@ -209,6 +233,13 @@ namespace TalmeVo.Framework.Physics.Collision
         /// </summary>
         public virtual void Update(GameTime gameTime)
         {
+            // The lists change only when CollisionManager runs a pass, which may be less often
+            // than every frame, so each pass's results are turned into events once.
+            if (_lastPass == CollisionManager.Pass)
+            {
+                return;
+            }
+            _lastPass = CollisionManager.Pass;
             for (int count = 0; count < _collisionList.Count; count++)
             {
                 Collider other = _collisionList[count];

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using TalmeVo.Framework.Graphics;
-using TalmeVo.Framework.Common;
 
 namespace TalmeVo.Framework.Physics.Collision
 {
@@ -32,6 +31,7 @@ namespace TalmeVo.Framework.Physics.Collision
 
 		private Dictionary<int, Dictionary<int, List<Collider>>> _colliderList;
 		private List<Collider> _tempColliderTree;
+		private static int _pass;
 
 
 		// ---- CONSTRUCTOR ----
@@ -65,6 +65,7 @@ namespace TalmeVo.Framework.Physics.Collision
 			// Subtracting instead of zeroing keeps the remainder, so the average rate holds. A
 			// long frame still runs only one pass per call.
 			_elapsedTime -= _maxElapsedTime;
+			_pass++;
 
 			// Every static method that changes the lists locks this same dictionary, so
 			// registration cannot interleave with a pass.
@@ -351,6 +352,13 @@ namespace TalmeVo.Framework.Physics.Collision
 
 
 		// ---- STATIC METHODS ----
+		/// <summary>
+		/// Counts the collision passes run so far; colliders turn each pass into events once.
+		/// </summary>
+		public static int Pass
+		{
+			get { return _pass; }
+		}
 
 		/// <summary>
 		/// Clears this list of any Colliders.
@@ -410,11 +418,11 @@ namespace TalmeVo.Framework.Physics.Collision
 			// the thread.
 			_collisionThread = new Thread(() =>
 			{
-				_collisionThread.SetProcessorAffinity(new int[] { processorAffinity });
 				GameTime gameTime = new GameTime();
 				while (true)
 				{
-					gameTime.ElapsedGameTime.Add(TimeSpan.FromSeconds(1f/60f));
+					gameTime.ElapsedGameTime = TimeSpan.FromSeconds(1f/60f);
+					gameTime.TotalGameTime += gameTime.ElapsedGameTime;
 					// Update our game component.
 					_instance.Update(gameTime);
 				}

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
 using TalmeVo.Framework.Graphics;
-using TalmeVo.Framework.Common;
 
 namespace TalmeVo.Framework.Physics.Collision
 {

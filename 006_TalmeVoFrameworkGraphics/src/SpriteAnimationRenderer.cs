@@ -206,8 +206,7 @@ namespace TalmeVo.Framework.Graphics
 				Matrix.CreateTranslation(Parent.Transform.Position));
 			// The batch is created in Load, so Draw before Load passes a null batch.
 			_renderSettings.Begin(gameTime, _spriteBatch, transformMatrix);
-			// An index past the end returns a null frame; the index is not reset when the
-			// animation changes.
+			// PlayAnimation resets the index when the animation changes, so it stays in range.
 			if (_currentAnimation != null)
 				_currentAnimation[_frameIndex].Draw(_spriteBatch);
 			_renderSettings.End(_spriteBatch);
@@ -254,7 +253,13 @@ namespace TalmeVo.Framework.Graphics
 		{
 			if (_animationList.ContainsKey(name))
 			{
-				// Switching animations keeps the current frame index and elapsed time.
+				// Switching to another animation starts it from its first frame, so an index from a
+				// longer animation never reaches past the end of a shorter one.
+				if (_playing != name)
+				{
+					_frameIndex = 0;
+					_time = 0.0f;
+				}
 				_currentAnimation = _animationList[name];
 				_playing = name;
 			}

@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
-using TalmeVo.Framework.Graphics.Cameras;
 using TalmeVo.Framework.Graphics.Materials;
-using TalmeVo.Framework.Graphics.Sprites;
 using TalmeVo.Framework.Interfaces;
 using TalmeVo.Framework;
 

@@ -43,7 +43,7 @@ namespace TalmeVo.Framework.ScreenManagement
 		public override void Draw(GameTime gameTime)
 		{
 			// If we are the only active screen (and are transitioned on), that means all the previous screens have been removed.
-			if((this.ScreenState == ScreenState.Transition_On) && (ScreenManager.GetScreens().Length == 1))
+			if((this.ScreenState == ScreenState.Active) && (ScreenManager.GetScreens().Length == 1))
 			{
 				_otherScreensAreGone = true;
 			}

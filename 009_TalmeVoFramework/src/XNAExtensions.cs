@@ -529,5 +529,36 @@ namespace TalmeVo.Framework
 
             return false;
         }
+
+        /// <summary>
+        /// Sets a bool array parameter element by element, as MonoGame has no array form.
+        /// </summary>
+        public static void SetValue(this EffectParameter parameter, bool[] value)
+        {
+            for (int i = 0; i < value.Length; i++)
+            {
+                parameter.Elements[i].SetValue(value[i]);
+            }
+        }
+
+        /// <summary>
+        /// Sets a quaternion array parameter element by element, as MonoGame has no array form.
+        /// </summary>
+        public static void SetValue(this EffectParameter parameter, Quaternion[] value)
+        {
+            for (int i = 0; i < value.Length; i++)
+            {
+                parameter.Elements[i].SetValue(value[i]);
+            }
+        }
+
+        /// <summary>
+        /// MonoGame effects hold no string parameters, so, as XNA does for a parameter that is not
+        /// a string, this throws.
+        /// </summary>
+        public static void SetValue(this EffectParameter parameter, string value)
+        {
+            throw new System.InvalidCastException("The parameter " + parameter.Name + " does not hold a string.");
+        }
     }
 }

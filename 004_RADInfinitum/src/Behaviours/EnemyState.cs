@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using TalmeVo.Framework;
-using TalmeVo.Framework.Utilities;
 
 namespace RAD_Infinitum.Behaviours
 {

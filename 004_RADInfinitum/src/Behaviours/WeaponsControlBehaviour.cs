@@ -75,10 +75,10 @@ namespace RAD_Infinitum.Behaviours
             #region Fire bolts
             // BlastersSpent counts frames the trigger is held, not bolts fired, and firing is
             // still allowed when it equals the maximum, so it can reach the maximum plus one.
-            if (InputManager.IsDown(Buttons.LeftTrigger, _controllingPlayer, out controllingPlayer) && RAD_Infinitum.Screens.HUD.BlastersSpent <= RAD_Infinitum.Screens.HUD.BlastersMaximum)
+            if (InputManager.IsDown(Buttons.LeftTrigger, _controllingPlayer, out controllingPlayer) && HUD.BlastersSpent <= HUD.BlastersMaximum)
             {
                 AudioManager.Play("Laser", 0.1f);
-                Screens.HUD.BlastersSpent++;
+                HUD.BlastersSpent++;
 
                 // Time only accumulates while the trigger is held; the remainder carries over, so
                 // 0.12 s leaves 0.02 s toward the next bolt.
@@ -106,10 +106,10 @@ namespace RAD_Infinitum.Behaviours
                 }
             }
 
-            if (InputManager.IsDown(Buttons.RightTrigger, _controllingPlayer, out controllingPlayer) && RAD_Infinitum.Screens.HUD.BlastersSpent <= RAD_Infinitum.Screens.HUD.BlastersMaximum)
+            if (InputManager.IsDown(Buttons.RightTrigger, _controllingPlayer, out controllingPlayer) && HUD.BlastersSpent <= HUD.BlastersMaximum)
             {
                 AudioManager.Play("Laser", 0.1f);
-                Screens.HUD.BlastersSpent++;
+                HUD.BlastersSpent++;
 
                 _rightElapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
@@ -137,10 +137,10 @@ namespace RAD_Infinitum.Behaviours
             #region Fire missiles
             // IsPressed fires once per press, and MissilesFired is incremented first so the salvo
             // index below is one based.
-            if (InputManager.IsPressed(Buttons.X, _controllingPlayer, out controllingPlayer) && RAD_Infinitum.Screens.HUD.MissilesFired < RAD_Infinitum.Screens.HUD.MissilesMaximum)
+            if (InputManager.IsPressed(Buttons.X, _controllingPlayer, out controllingPlayer) && HUD.MissilesFired < HUD.MissilesMaximum)
             {
                 AudioManager.Play("Rocket", 0.5f);
-                Screens.HUD.MissilesFired++;
+                HUD.MissilesFired++;
 
                 // Send all missiles out, locked on can be zoomed to
 
@@ -148,7 +148,7 @@ namespace RAD_Infinitum.Behaviours
 
                 List<Entity> enemies = new List<Entity>();
                 for (int i = 0; i < HUD.EnemyNames.Length; i++)
-                    enemies.AddRange(scene.GetNamedEntity<Entity>(HUD.EnemyNames[i]));
+                    enemies.AddRange(scene.GetNamedEntity(HUD.EnemyNames[i]));
 
                 List<float> distances = new List<float>();
                 List<Entity> options = new List<Entity>();

@@ -91,7 +91,7 @@ namespace RAD_Infinitum.Screens
             {
                 MenuEntry menuEntry = EntryList[i];
                 vector.X = titleSafeArea.X + titleSafeArea.Width / 2f;
-                if (ScreenState == ScreenState.TransitionOn)
+                if (ScreenState == ScreenState.Transition_On)
                 {
                     // Entries slide in from the left by up to 256 pixels and leave to the right by
                     // up to 512.

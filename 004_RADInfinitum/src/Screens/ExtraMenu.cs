@@ -41,18 +41,18 @@ namespace RAD_Infinitum.Screens
             // out is Back or B, which clears the overlay and returns to the list.
             if (_overlay == null)
             {
-                if (InputManager.IsPressed(Buttons.LeftThumbstickUp, ControllingPlayer, ref pi) ||
-                   InputManager.IsPressed(Buttons.LeftThumbstickDown, ControllingPlayer, ref pi) ||
-                   InputManager.IsPressed(Buttons.DPadUp, ControllingPlayer, ref pi) ||
-                   InputManager.IsPressed(Buttons.DPadDown, ControllingPlayer, ref pi))
+                if (InputManager.IsPressed(Buttons.LeftThumbstickUp, ControllingPlayer, out pi) ||
+                   InputManager.IsPressed(Buttons.LeftThumbstickDown, ControllingPlayer, out pi) ||
+                   InputManager.IsPressed(Buttons.DPadUp, ControllingPlayer, out pi) ||
+                   InputManager.IsPressed(Buttons.DPadDown, ControllingPlayer, out pi))
                     AudioManager.Play("Change");
 
                 base.HandleInput(gameTime);
             }
             else
             {
-                if (InputManager.IsPressed(Buttons.Back, ControllingPlayer, ref pi) ||
-                        InputManager.IsPressed(Buttons.B, ControllingPlayer, ref pi))
+                if (InputManager.IsPressed(Buttons.Back, ControllingPlayer, out pi) ||
+                        InputManager.IsPressed(Buttons.B, ControllingPlayer, out pi))
                 {
                     AudioManager.Play("Confirm");
                     // Dropping the reference is enough to show the menu again, because Draw and
@@ -116,7 +116,7 @@ namespace RAD_Infinitum.Screens
 
                 // Entries slide in from the left by up to 256 pixels and leave to the right by up
                 // to 512, so leaving covers twice the distance.
-                if (ScreenState == ScreenState.TransitionOn)
+                if (ScreenState == ScreenState.Transition_On)
                     position.X -= transitionOffset * 256;
                 else
                     position.X += transitionOffset * 512;

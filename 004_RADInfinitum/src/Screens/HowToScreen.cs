@@ -141,7 +141,7 @@ namespace RAD_Infinitum.Screens
 
                 // When coming in the entries sit left of centre and slide right; when leaving they
                 // slide right past centre at twice the distance.
-                if (ScreenState == ScreenState.TransitionOn)
+                if (ScreenState == ScreenState.Transition_On)
                     position.X -= transitionOffset * 256;
                 else
                     position.X += transitionOffset * 512;

@@ -1,6 +1,7 @@
 using System;
 
 using TalmeVo.Framework.ScreenManagement;
+using MessageBox = TalmeVo.Framework.ScreenManagement.MessageBox;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -117,7 +118,7 @@ namespace RAD_Infinitum.Screens
 
                 // Entries slide left by up to 256 when leaving, and come in from up to 512 to the
                 // right when entering.
-                if (ScreenState == ScreenState.TransitionOff)
+                if (ScreenState == ScreenState.Transition_Off)
                     position.X -= scaledTransition * 256f;
                 else
                     position.X += scaledTransition * 512f;

@@ -204,7 +204,7 @@ namespace RAD_Infinitum.Screens
 
         // Squaring the transition position makes the slide ease in; entries come in from the left
         // (up to 256 px) and leave to the right (up to 512 px).
-        if (ScreenState == ScreenState.TransitionOn)
+        if (ScreenState == ScreenState.Transition_On)
           position.X = position.X - (transitionOffset * 256.0f);
         else
           position.X = position.X + (transitionOffset * 512.0f);

@@ -16,6 +16,7 @@ using TalmeVo.Framework.Input;
 using TalmeVo.Framework.Interfaces;
 using TalmeVo.Framework.Physics.Collision;
 using TalmeVo.Framework.ScreenManagement;
+using MessageBox = TalmeVo.Framework.ScreenManagement.MessageBox;
 using RAD_Infinitum.Behaviours;
 using RAD_Infinitum.Components;
 #endregion
@@ -2230,8 +2231,10 @@ namespace RAD_Infinitum.Screens
             scene.AddEntity(waypointEntity);
             #endregion
 
-            // Scene 9 is replaced without clearing its collision id.
+            // Clearing its colliders with the old scene keeps earlier waves' colliders from
+            // hitting the player.
             SceneManager.RemoveScene(SceneObject.SCENE_9);
+            CollisionManager.Clear(SceneObject.SCENE_9);
             SceneManager.AddScene(SceneObject.SCENE_9, scene);
         }
 

@@ -6,6 +6,7 @@ using TalmeVo.Framework;
 using TalmeVo.Framework.Audio;
 using TalmeVo.Framework.Input;
 using TalmeVo.Framework.ScreenManagement;
+using MessageBox = TalmeVo.Framework.ScreenManagement.MessageBox;
 
 namespace RAD_Infinitum.Screens
 {

@@ -68,9 +68,8 @@ namespace TalmeVo.Framework.Graphics.RenderEffects
         /// <param name="transformMatrix">Transform matrix.</param>
         public override void Begin(GameTime gameTime, SpriteBatch spriteBatch, Matrix transformMatrix)
         {
-            // RGB are passed as bytes from 0 to 255 while alpha is scaled to 0 to 1, so the shader
-            // receives mixed ranges.
-            Effect.Parameters["Colour"].SetValue(new Vector4(_colour.R, _colour.G, _colour.B, _colour.A / 255f));
+            // All four channels reach the shader scaled from 0 to 1.
+            Effect.Parameters["Colour"].SetValue(_colour.ToVector4());
             // Both names must be declared in the effect file, or the parameter lookup returns null
             // and this throws.
             Effect.Parameters["Direction"].SetValue(_direction);
