@@ -42,7 +42,7 @@ TEXTURES = {
     'Drone_glow': (16, 16, (255, 0, 0, 255)),
     'Enemy_Cruiser_Glow': (16, 16, (255, 0, 0, 255)),
     # A 4x4 grid of frames that ShieldModel reads back with GetData.
-    'ShieldSpriteSheet': (256, 256, (60, 140, 255, 128)),
+    'ShieldSpriteSheet': (256, 256, (60, 140, 255, 40)),
 }
 MESSAGES = ['0-%d' % i for i in range(1, 8)] + ['1-%d' % i for i in range(1, 9)] + \
     ['2-%d' % i for i in range(1, 9)] + ['3-1-1', '3-1-2'] + ['3-%d' % i for i in range(2, 10)] + \
@@ -131,11 +131,13 @@ void main() { gl_FragColor = vColour; }
 
 
 def lit_vs(instanced, colour):
-    """Flat-lit geometry: World (times the instance matrix when instanced), View, Projection."""
+    """Flat-lit geometry: World, then the instance matrix when instanced, View, Projection.
+    Uniform matrices read as XNA's (row vector on the left); the instance stream's four rows
+    make the transpose, so it multiplies from the other side."""
     inst = '''
 attribute vec4 vs_w0; attribute vec4 vs_w1; attribute vec4 vs_w2; attribute vec4 vs_w3;''' if instanced else ''
-    world = 'mat4(vs_w0, vs_w1, vs_w2, vs_w3) * mat4(vs_uniforms[0], vs_uniforms[1], vs_uniforms[2], vs_uniforms[3])' \
-        if instanced else 'mat4(vs_uniforms[0], vs_uniforms[1], vs_uniforms[2], vs_uniforms[3])'
+    place = '    worldPosition = mat4(vs_w0, vs_w1, vs_w2, vs_w3) * worldPosition;\n' \
+            '    worldNormal = mat4(vs_w0, vs_w1, vs_w2, vs_w3) * worldNormal;\n' if instanced else ''
     return '''
 uniform vec4 vs_uniforms[13];
 uniform vec4 posFixup;
@@ -144,17 +146,18 @@ attribute vec3 vs_v1;%s
 varying vec4 vColour;
 void main()
 {
-    mat4 world = %s;
+    mat4 world = mat4(vs_uniforms[0], vs_uniforms[1], vs_uniforms[2], vs_uniforms[3]);
     mat4 view = mat4(vs_uniforms[4], vs_uniforms[5], vs_uniforms[6], vs_uniforms[7]);
     mat4 projection = mat4(vs_uniforms[8], vs_uniforms[9], vs_uniforms[10], vs_uniforms[11]);
     vec4 worldPosition = vec4(vs_v0.xyz, 1.0) * world;
-    gl_Position = worldPosition * view * projection;
-    vec3 normal = normalize((vec4(vs_v1, 0.0) * world).xyz);
+    vec4 worldNormal = vec4(vs_v1, 0.0) * world;
+%s    gl_Position = worldPosition * view * projection;
+    vec3 normal = normalize(worldNormal.xyz);
     float light = 0.35 + 0.65 * max(dot(normal, normalize(vec3(0.5, 1.0, 0.7))), 0.0);
     vec3 colour = %s;
     vColour = vec4(colour * light, 1.0);
 %s}
-''' % (inst, world, colour, FIXUP)
+''' % (inst, place, colour, FIXUP)
 
 
 PARTICLE_VS = '''
@@ -308,7 +311,7 @@ def box(lo, hi):
                 p[v] = hi[v] if cv else lo[v]
                 corners.append(p)
             base = len(vertices)
-            vertices += [(c, normal) for c in corners]
+            vertices += [(c, normal, uv) for c, uv in zip(corners, ((0, 0), (1, 0), (1, 1), (0, 1)))]
             quad = [0, 1, 2, 0, 2, 3] if sign < 0 else [0, 2, 1, 0, 3, 2]
             indices += [base + q for q in quad]
     return vertices, indices
@@ -321,7 +324,7 @@ def sphere(radius, rings=6, segments=10):
         for j in range(segments + 1):
             lon = 2 * math.pi * j / segments
             n = (math.cos(lat) * math.cos(lon), math.sin(lat), math.cos(lat) * math.sin(lon))
-            vertices.append(([radius * c for c in n], list(n)))
+            vertices.append(([radius * c for c in n], list(n), (j / segments, i / rings)))
     for i in range(rings):
         for j in range(segments):
             a, b = i * (segments + 1) + j, (i + 1) * (segments + 1) + j
@@ -329,9 +332,10 @@ def sphere(radius, rings=6, segments=10):
     return vertices, indices
 
 
-def model(mesh, colour):
+def model(mesh, colour, texture=''):
+    """texture: an asset path relative to Models/, which turns the effect's texture on."""
     vertices, indices = mesh
-    points = [p for p, _ in vertices]
+    points = [p for p, _, _ in vertices]
     centre = [sum(p[k] for p in points) / len(points) for k in range(3)]
     radius = max(math.dist(p, centre) for p in points)
     readers = ['Microsoft.Xna.Framework.Content.ModelReader', 'Microsoft.Xna.Framework.Content.VertexBufferReader',
@@ -346,10 +350,11 @@ def model(mesh, colour):
     data += struct.pack('<I', 1) + struct.pack('<IIII', 0, len(vertices), 0, len(indices) // 3) + v7(0)
     data += v7(1) + v7(2) + v7(3)
     data += bytes((1,)) + v7(0)
-    vertex_buffer = v7(2) + struct.pack('<ii', 24, 2) + struct.pack('<iiii', 0, 2, 0, 0) + struct.pack('<iiii', 12, 2, 3, 0)
-    vertex_buffer += struct.pack('<I', len(vertices)) + b''.join(struct.pack('<6f', *p, *n) for p, n in vertices)
+    vertex_buffer = v7(2) + struct.pack('<ii', 32, 3) + struct.pack('<iiii', 0, 2, 0, 0) + struct.pack('<iiii', 12, 2, 3, 0)
+    vertex_buffer += struct.pack('<iiii', 24, 1, 2, 0)
+    vertex_buffer += struct.pack('<I', len(vertices)) + b''.join(struct.pack('<8f', *p, *n, *uv) for p, n, uv in vertices)
     index_buffer = v7(3) + struct.pack('<?i', True, 2 * len(indices)) + struct.pack('<%dH' % len(indices), *indices)
-    effect = v7(4) + s('') + struct.pack('<3f3f3fff?', *colour, 0, 0, 0, 0.2, 0.2, 0.2, 16, 1, False)
+    effect = v7(4) + s(texture) + struct.pack('<3f3f3fff?', *colour, 0, 0, 0, 0.2, 0.2, 0.2, 16, 1, False)
     return xnb(readers, data, [vertex_buffer, index_buffer, effect])
 
 
@@ -368,7 +373,8 @@ MODELS = {
     'Torpedo': model(sphere(5), (0.9, 0.9, 0.9)),
     'Human_Fighter': model(box((-12, -4, -13), (12, 3, 14)), (0.6, 0.65, 0.75)),
     'waypoint': model(box((-30, -30, -30), (30, 30, 30)), (0.2, 0.9, 0.9)),
-    'Shield': model(sphere(10), (0.3, 0.6, 1.0)),
+    # ShieldModel draws this with its sprite sheet, which is mostly clear.
+    'Shield': model(sphere(10), (0.3, 0.6, 1.0), '../Textures/ShieldSpriteSheet'),
     'capital_finished': model(box((-5.5, -5, -15.5), (5.5, 6.5, 14.5)), (0.5, 0.5, 0.55)),
     'broken_capital': model(box((-5.5, -8, -15.5), (5.5, 6.5, 17)), (0.4, 0.4, 0.45)),
     'Enemy_Cruiser': model(box((-6, -5, -13), (6, 6, 12)), (0.6, 0.2, 0.2)),

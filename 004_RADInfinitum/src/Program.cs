@@ -7,6 +7,7 @@ namespace RAD_Infinitum
         {
             using (RAD_Infinitum_Game game = new RAD_Infinitum_Game())
             {
+                if (System.Array.IndexOf(args, "--virtual-pad") >= 0) game.Components.Add(new VirtualGamePad(game));
                 game.Run();
             }
         }

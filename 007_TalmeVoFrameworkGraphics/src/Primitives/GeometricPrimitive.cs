@@ -56,7 +56,7 @@ namespace TalmeVo.Framework.Graphics.Primitives
         {
             _vertexBuffer = new VertexBuffer(graphicsDevice, typeof(T), _vertices.Count, BufferUsage.None);
             _vertexBuffer.SetData(_vertices.ToArray());
-            _indexBuffer = new IndexBuffer(graphicsDevice, typeof(ushort), _indices.Count, BufferUsage.None);
+            _indexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, _indices.Count, BufferUsage.None);
             _indexBuffer.SetData(_indices.ToArray());
             _basicEffect = new BasicEffect(graphicsDevice);
             _basicEffect.EnableDefaultLighting();
