@@ -52,6 +52,11 @@ namespace TalmeVo.Framework.Audio {
 
 		// PROPERTIES
 
+		// (get-only) AudioEmitter value; the emitter of sounds that come from the parent entity.
+		public AudioEmitter Emitter {
+			get { return _emitter; }
+		}
+
 		// (get-set) Bool value; Indicates whether this AudioEmitterComponent is enabled.
 		public bool Enabled {
 			get { return _enabled; }
@@ -77,7 +82,16 @@ namespace TalmeVo.Framework.Audio {
 			}
 		}
 
+		// (method) Moves the emitter to the parent entity's position and facing.
 		public void Update(GameTime gameTime) {
+			Matrix world = Transform.GetMatrix() * Parent.Transform.GetMatrix();
+			Matrix rotation = Parent.Transform.GetRotationMatrix();
+
+			_emitter.Position = world.Translation;
+			_emitter.Forward = rotation.Forward;
+			_emitter.Up = rotation.Up;
+
+			return;
 		}
 	}
 }

@@ -22,6 +22,12 @@ namespace TalmeVo.Framework.Physics.Collision
 		public float Bottom { get { return Math.Max(this._startPosition.Y, _endPosition.Y); } }
 
 		/// <summary>
+		/// The two ends of the line.
+		/// </summary>
+		internal Vector2 Start { get { return _startPosition; } }
+		internal Vector2 End { get { return _endPosition; } }
+
+		/// <summary>
 		/// Gets the x-coordinate of the start point in the left-most position.
 		/// </summary>
 		public float Left { get { return Math.Min(_startPosition.X, _endPosition.X); } }

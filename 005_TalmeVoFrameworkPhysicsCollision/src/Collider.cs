@@ -317,6 +317,92 @@ namespace TalmeVo.Framework.Physics.Collision
 
         public abstract void Draw(GameTime gameTime, CameraComponent camera);
         /// <summary>
+        /// The effect that draws visible colliders' bounds.
+        /// </summary>
+        private static BasicEffect _boundsEffect;
+        /// <summary>
+        /// Draws line segments, given as pairs of world points, with the camera, in the bounds
+        /// colour.
+        /// </summary>
+        protected static void DrawLines(CameraComponent camera, Vector3[] points)
+        {
+            if (points.Length == 0)
+            {
+                return;
+            }
+            GraphicsDevice device = SceneManager.GraphicsDevice;
+            if (_boundsEffect == null || _boundsEffect.GraphicsDevice != device)
+            {
+                _boundsEffect = new BasicEffect(device);
+                _boundsEffect.VertexColorEnabled = true;
+            }
+            VertexPositionColor[] vertices = new VertexPositionColor[points.Length];
+            for (int i = 0; i < points.Length; i++)
+            {
+                vertices[i] = new VertexPositionColor(points[i], Color.LimeGreen);
+            }
+            _boundsEffect.World = Matrix.Identity;
+            _boundsEffect.View = camera.View;
+            _boundsEffect.Projection = camera.Projection;
+            foreach (EffectPass pass in _boundsEffect.CurrentTechnique.Passes)
+            {
+                pass.Apply();
+                device.DrawUserPrimitives(PrimitiveType.LineList, vertices, 0, vertices.Length / 2);
+            }
+        }
+        /// <summary>
+        /// Line pairs around a closed outline of points.
+        /// </summary>
+        protected static Vector3[] OutlineLines(Vector3[] outline)
+        {
+            Vector3[] points = new Vector3[outline.Length * 2];
+            for (int i = 0; i < outline.Length; i++)
+            {
+                points[i * 2] = outline[i];
+                points[i * 2 + 1] = outline[(i + 1) % outline.Length];
+            }
+            return points;
+        }
+        /// <summary>
+        /// Line pairs of an ellipse's outline in the plane z = 0, or of a sphere's three great
+        /// circles when depth is true.
+        /// </summary>
+        protected static Vector3[] EllipseLines(Vector3 centre, Vector3 radii, bool depth)
+        {
+            const int segments = 24;
+            List<Vector3> points = new List<Vector3>();
+            for (int plane = 0; plane < (depth ? 3 : 1); plane++)
+            {
+                Vector3[] outline = new Vector3[segments];
+                for (int i = 0; i < segments; i++)
+                {
+                    float a = MathHelper.TwoPi * i / segments;
+                    Vector2 p = new Vector2((float)Math.Cos(a), (float)Math.Sin(a));
+                    Vector3 offset = plane == 0 ? new Vector3(p.X, p.Y, 0) : plane == 1 ? new Vector3(p.X, 0, p.Y) : new Vector3(0, p.X, p.Y);
+                    outline[i] = centre + offset * radii;
+                }
+                points.AddRange(OutlineLines(outline));
+            }
+            return points.ToArray();
+        }
+        /// <summary>
+        /// Line pairs of a box's twelve edges.
+        /// </summary>
+        protected static Vector3[] BoxLines(BoundingBox box)
+        {
+            // GetCorners gives the near face (0-3) and then the far face (4-7), each in order.
+            Vector3[] c = box.GetCorners();
+            List<Vector3> points = new List<Vector3>();
+            points.AddRange(OutlineLines(new[] { c[0], c[1], c[2], c[3] }));
+            points.AddRange(OutlineLines(new[] { c[4], c[5], c[6], c[7] }));
+            for (int i = 0; i < 4; i++)
+            {
+                points.Add(c[i]);
+                points.Add(c[i + 4]);
+            }
+            return points.ToArray();
+        }
+        /// <summary>
         /// When loop is true and this type cannot test the other type itself, the call is handed to
         /// other with loop false. Passing false stops the two from calling each other forever.
         /// </summary>

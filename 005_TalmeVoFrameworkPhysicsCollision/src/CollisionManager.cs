@@ -524,6 +524,38 @@ namespace TalmeVo.Framework.Physics.Collision
 					return null;
 				}
 
+				// The nearest hit along the ray wins, as in SelectCollider; only cube and sphere
+				// colliders of enabled entities can be hit.
+				Ray ray = new Ray(position, Vector3.Normalize(direction));
+				lock (_instance._colliderList)
+				{
+					foreach (Collider collider in _instance._colliderList[scene][intTag])
+					{
+						if (!collider.Parent.Enabled)
+						{
+							continue;
+						}
+
+						CubeCollider cube = collider as CubeCollider;
+						SphereCollider sphere = collider as SphereCollider;
+						float? hit = null;
+						if (cube != null)
+						{
+							hit = ray.Intersects(cube.Bounds);
+						}
+						else if (sphere != null)
+						{
+							hit = ray.Intersects(sphere.Bounds);
+						}
+
+						if (hit != null && hit < distance)
+						{
+							distance = (float)hit;
+							result = collider;
+						}
+					}
+				}
+
 				return result;
 			}
 

@@ -142,6 +142,12 @@ namespace TalmeVo.Framework.Physics.Collision
         }
         public override void Draw(GameTime gameTime, CameraComponent camera)
         {
+            List<Vector3> points = new List<Vector3>();
+            foreach (BoundingSphere sphere in SubBounds)
+            {
+                points.AddRange(EllipseLines(sphere.Center, new Vector3(sphere.Radius), true));
+            }
+            DrawLines(camera, points.ToArray());
         }
         /// <summary>
         /// Tests the main spheres first and only then the sub spheres. It returns true only when at

@@ -67,12 +67,13 @@ namespace TalmeVo.Framework.Physics.Collision
 		}
 
 		/// <summary>
-		/// Draws nothing for this collider.
+		/// Draws the edges of the collider's box.
 		/// </summary>
 		/// <param name="gameTime"></param>
 		/// <param name="camera"></param>
 		public override void Draw(GameTime gameTime, CameraComponent camera)
 		{
+			DrawLines(camera, BoxLines(Bounds));
 		}
 
 

@@ -77,6 +77,9 @@ namespace TalmeVo.Framework.Physics.Collision
         }
         public override void Draw(GameTime gameTime, CameraComponent camera)
         {
+            BoundingEllipse bounds = Bounds;
+            Vector3 radii = new Vector3(bounds.Width / 2, bounds.Height / 2, 0);
+            DrawLines(camera, EllipseLines(new Vector3(bounds.X, bounds.Y, 0) + radii, radii, false));
         }
         public override bool  Intersects(Collider other, bool loop)
         {

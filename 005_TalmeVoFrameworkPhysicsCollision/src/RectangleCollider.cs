@@ -78,6 +78,9 @@ namespace TalmeVo.Framework.Physics.Collision
         }
         public override void Draw(GameTime gameTime, CameraComponent camera)
         {
+            BoundingRectangle bounds = Bounds;
+            DrawLines(camera, OutlineLines(new[] { new Vector3(bounds.Left, bounds.Top, 0), new Vector3(bounds.Right, bounds.Top, 0),
+                new Vector3(bounds.Right, bounds.Bottom, 0), new Vector3(bounds.Left, bounds.Bottom, 0) }));
         }
         public override bool  Intersects(Collider other, bool loop)
         {

@@ -91,10 +91,18 @@ namespace TalmeVo.Framework.Physics.Collision
 		}
 
 		/// <summary>
-		/// Nothing is drawn for this collider.
+		/// Draws the four edges of the rotated rectangle.
 		/// </summary>
 		public override void Draw(GameTime gameTime, CameraComponent camera)
 		{
+			BoundingLine[] bounds = Bounds;
+			Vector3[] points = new Vector3[bounds.Length * 2];
+			for (int i = 0; i < bounds.Length; i++)
+			{
+				points[i * 2] = new Vector3(bounds[i].Start, 0);
+				points[i * 2 + 1] = new Vector3(bounds[i].End, 0);
+			}
+			DrawLines(camera, points);
 		}
 
 		/// <summary>

@@ -65,6 +65,7 @@ namespace TalmeVo.Framework.Physics.Collision
         }
         public override void Draw(GameTime gameTime, CameraComponent camera)
         {
+            DrawLines(camera, EllipseLines(Bounds.Center, new Vector3(Bounds.Radius), true));
         }
         /// <summary>
         /// Handles cube and sphere colliders directly. Any other type is handed to that collider

@@ -532,11 +532,11 @@ namespace TalmeVo.Framework
 		{
 			if (_componentList.ContainsKey(name))
 			{
-				// Parent is cleared before Dispose, so the component's dispose logic sees it as
-				// already detached.
+				// Dispose runs while Parent is still set, so the component's dispose logic can
+				// reach the entity (a collider leaves its scene's collision lists through it).
 				EntityComponent component = _componentList[name];
-				component.Parent = null;
 				component.Dispose();
+				component.Parent = null;
 				// The key is taken from the component's current name, which matches the dictionary
 				// key while name changes go through PropertyChangeEvent.
 				_componentList.Remove(component.Name);

@@ -68,7 +68,10 @@ namespace TalmeVo.Framework
             return _rootNode.Add(value, new Vector3(Math.Min(minimum.X, maximum.X), Math.Min(minimum.Y, maximum.Y), Math.Min(minimum.Z, maximum.Z)), new Vector3(Math.Max(minimum.X, maximum.X), Math.Max(minimum.Y, maximum.Y), Math.Max(minimum.Z, maximum.Z)));
         }
 
-        public void Clear() { _rootNode.Clear(); }
+        /// <summary>
+        /// Empties the octree; the root is split again, as the constructor leaves it.
+        /// </summary>
+        public void Clear() { _rootNode.Clear(); _rootNode.Split(); }
 
         public T[][] GetItems()
         {

@@ -148,6 +148,8 @@ namespace TalmeVo.Framework
                     _childNodes[i].Clear();
                 }
 
+                // The children go too, so a later Split makes eight new ones in their place.
+                _childNodes.Clear();
                 _hasChildren = false;
             }
 

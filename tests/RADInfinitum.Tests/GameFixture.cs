@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using TalmeVo.Framework;
+using TalmeVo.Framework.Physics.Collision;
 using RAD_Infinitum;
 using Xunit;
 
@@ -39,6 +43,11 @@ namespace RADInfinitum.Tests
         /// </summary>
         public void Run(Action action)
         {
+            if (Thread.CurrentThread == _thread)
+            {
+                action();
+                return;
+            }
             Exception error = null;
             using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
@@ -71,6 +80,64 @@ namespace RADInfinitum.Tests
                 for (int i = 0; i < count; i++)
                     Game.RunOneFrame();
             });
+        }
+
+        /// <summary>
+        /// Draws into a small target on the game's thread and counts the pixels that are not
+        /// black.
+        /// </summary>
+        public int LitPixels(Action draw)
+        {
+            return Run(() =>
+            {
+                GraphicsDevice device = Game.GraphicsDevice;
+                using (RenderTarget2D target = new RenderTarget2D(device, 320, 180, false, SurfaceFormat.Color, DepthFormat.Depth24))
+                {
+                    device.SetRenderTarget(target);
+                    device.Clear(Color.Black);
+                    draw();
+                    device.SetRenderTarget(null);
+                    Color[] pixels = new Color[320 * 180];
+                    target.GetData(pixels);
+                    return pixels.Count(c => c.R + c.G + c.B > 30);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs the body with a new scene started under a spare identifier, then removes it and
+        /// starts the scene that was running before.
+        /// </summary>
+        public void InScene(Action<Scene> body)
+        {
+            Run(() =>
+            {
+                int previous = SceneManager.CurrentScene;
+                Scene scene = new Scene();
+                SceneManager.AddScene(SpareScene, scene);
+                SceneManager.StartScene(SpareScene);
+                try
+                {
+                    body(scene);
+                }
+                finally
+                {
+                    SceneManager.RemoveScene(SpareScene);
+                    CollisionManager.Clear(SpareScene);
+                    if (previous > 0)
+                        SceneManager.StartScene(previous);
+                }
+            });
+        }
+
+        public const int SpareScene = 900;
+
+        /// <summary>
+        /// Runs one collision pass (the game tests every 0.2 seconds).
+        /// </summary>
+        public void CollisionPass()
+        {
+            Run(() => Game.Components.OfType<CollisionManager>().Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.2))));
         }
 
         public void Dispose()
