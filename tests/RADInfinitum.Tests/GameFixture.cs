@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using TalmeVo.Framework;
 using TalmeVo.Framework.Physics.Collision;
 using RAD_Infinitum;
@@ -22,6 +24,11 @@ namespace RADInfinitum.Tests
 
         public RAD_Infinitum_Game Game { get; private set; }
 
+        /// <summary>
+        /// The controller stand-in, joined as the start command joins it.
+        /// </summary>
+        public VirtualGamePad Pad { get; private set; }
+
         public GameFixture()
         {
             _thread = new Thread(() =>
@@ -34,6 +41,10 @@ namespace RADInfinitum.Tests
             Run(() =>
             {
                 Game = new RAD_Infinitum_Game();
+                Pad = new VirtualGamePad(Game);
+                Game.Components.Add(Pad);
+                _platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+                _pollEvents = _platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
                 Game.RunOneFrame();
             });
         }
@@ -78,9 +89,17 @@ namespace RADInfinitum.Tests
             Run(() =>
             {
                 for (int i = 0; i < count; i++)
+                {
+                    // Game.Run would take SDL's events (keys, the pad arriving) before each tick;
+                    // RunOneFrame does not, so the platform's own event pass runs first.
+                    _pollEvents.Invoke(_platform, null);
                     Game.RunOneFrame();
+                }
             });
         }
+
+        private object _platform;
+        private MethodInfo _pollEvents;
 
         /// <summary>
         /// Draws into a small target on the game's thread and counts the pixels that are not
@@ -138,6 +157,17 @@ namespace RADInfinitum.Tests
         public void CollisionPass()
         {
             Run(() => Game.Components.OfType<CollisionManager>().Single().Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.2))));
+        }
+
+        /// <summary>
+        /// Holds buttons on the pad for a few frames, then lets go for a few more.
+        /// </summary>
+        public void Press(Buttons buttons, int frames = 3)
+        {
+            Pad.Buttons = buttons;
+            Frames(frames);
+            Pad.Buttons = 0;
+            Frames(frames);
         }
 
         public void Dispose()
