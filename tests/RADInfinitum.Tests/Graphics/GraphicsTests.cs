@@ -1,0 +1,207 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using TalmeVo.Framework;
+using TalmeVo.Framework.Graphics;
+using TalmeVo.Framework.Graphics.Primitives;
+using TalmeVo.Framework.Interfaces;
+using Xunit;
+
+namespace RADInfinitum.Tests.Graphics
+{
+    [Collection("Game")]
+    public class GraphicsTests
+    {
+        private readonly GameFixture _game;
+        private static readonly GameTime Frame = new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1 / 30.0));
+
+        public GraphicsTests(GameFixture game)
+        {
+            _game = game;
+        }
+
+        /// <summary>
+        /// A camera at the origin of the running scene, looking down -Z.
+        /// </summary>
+        private static CameraComponent Camera(Scene scene)
+        {
+            Entity entity = new Entity();
+            CameraComponent camera = new CameraComponent();
+            entity.Add(camera);
+            scene.AddEntity(entity);
+            camera.Update(Frame);
+            return camera;
+        }
+
+        private static GraphicsDevice Device
+        {
+            get { return SceneManager.GraphicsDevice; }
+        }
+
+        [Fact]
+        public void ASpriteDrawsItsImageStretchedToItsSize()
+        {
+            _game.Run(() =>
+            {
+                SpriteBatch batch = new SpriteBatch(Device);
+                SpriteImage sprite = new SpriteImage(@"Textures\HealthBar");
+                sprite.Load(SceneManager.ContentManager, Device);
+                Assert.Equal(256, sprite.Width);
+
+                sprite.Width = 20;
+                sprite.Height = 10;
+                int small = _game.LitPixels(() => { batch.Begin(); sprite.Draw(batch); batch.End(); });
+                sprite.Scale = new Vector2(2);
+                int large = _game.LitPixels(() => { batch.Begin(); sprite.Draw(batch); batch.End(); });
+
+                Assert.Equal(200, small);
+                Assert.Equal(800, large);
+            });
+        }
+
+        [Fact]
+        public void AnAnimationSwitchedToAShorterOneDrawsFromItsFirstFrame()
+        {
+            _game.InScene(scene =>
+            {
+                Texture2D sheet = SceneManager.ContentManager.Load<Texture2D>(@"Textures\ShieldSpriteSheet");
+                SpriteAnimationRenderer renderer = new SpriteAnimationRenderer();
+                renderer.AddAnimation("long", SpriteAnimation.CreateAnimation(sheet, 0, 0, 64, 64, 16, 0.01f, true));
+                renderer.AddAnimation("short", SpriteAnimation.CreateAnimation(sheet, 0, 0, 64, 64, 2, 0.01f, false));
+                Entity entity = new Entity();
+                entity.Add(renderer);
+                scene.AddEntity(entity);
+                renderer.PlayAnimation("long");
+                for (int i = 0; i < 5; i++)
+                    entity.Update(Frame);
+
+                renderer.PlayAnimation("short");
+
+                Assert.True(_game.LitPixels(() => entity.Draw(Frame, null)) > 0);
+            });
+        }
+
+        [Fact]
+        public void RectanglePrimitivesFillAndOutline()
+        {
+            _game.Run(() =>
+            {
+                Color[] filled = new Color[25];
+                new RectanglePrimitive(Device, 5, 5).GetData(filled);
+                Color[] outlined = new Color[100];
+                new RectanglePrimitive(Device, 10, 10, 2, Color.Red, Color.Blue).GetData(outlined);
+                Color[] open = new Color[100];
+                new RectanglePrimitive(Device, 10, 10, 1).GetData(open);
+
+                Assert.All(filled, c => Assert.Equal(Color.White, c));
+                Assert.Equal(Color.Red, outlined[1 * 10 + 5]);
+                Assert.Equal(Color.Blue, outlined[2 * 10 + 2]);
+                Assert.Equal(Color.White, open[9 * 10 + 4]);
+                Assert.Equal(0, open[5 * 10 + 5].A);
+            });
+        }
+
+        [Fact]
+        public void CubeAndSpherePrimitivesDrawWhereTheyAre()
+        {
+            _game.InScene(scene =>
+            {
+                CameraComponent camera = Camera(scene);
+                PrimitiveModel cube = new PrimitiveModel(new CubePrimitive(Device, 10));
+                PrimitiveModel sphere = new PrimitiveModel(null);
+                sphere.Load(SceneManager.ContentManager, Device);
+
+                int ahead = _game.LitPixels(() => cube.Draw(Matrix.CreateTranslation(0, 0, -30), camera.View, camera.Projection));
+                int behind = _game.LitPixels(() => cube.Draw(Matrix.CreateTranslation(0, 0, 30), camera.View, camera.Projection));
+                int ball = _game.LitPixels(() => sphere.Draw(Matrix.CreateTranslation(0, 0, -30), camera.View, camera.Projection));
+
+                Assert.True(ahead > 1000);
+                Assert.Equal(0, behind);
+                Assert.True(ball > 1000);
+                Assert.Equal(10, sphere.Bounds.Radius);
+            });
+        }
+
+        private class RecordingMaterial : Material
+        {
+            public List<string> Effects = new List<string>();
+            public override void SetEffectParameters(Effect effect) { Effects.Add(effect.CurrentTechnique.Name); }
+        }
+
+        [Fact]
+        public void AModelRendererDrawsItsModelWithItsEffectAndMaterial()
+        {
+            _game.InScene(scene =>
+            {
+                CameraComponent camera = Camera(scene);
+                CustomModel model = new CustomModel(@"Models\Human_Fighter");
+                RecordingMaterial material = new RecordingMaterial();
+                model.Material = material;
+                model.SetModelEffect(SceneManager.ContentManager.Load<Effect>(@"Effects\AmbiantLighting"), true);
+                ModelRenderer renderer = new ModelRenderer();
+                renderer.Set(model);
+                Entity entity = new Entity();
+                entity.Transform.Position = new Vector3(0, 0, -100);
+                entity.Add(renderer);
+                scene.AddEntity(entity);
+
+                Assert.True(_game.LitPixels(() => entity.Draw(Frame, camera)) > 1000);
+                Assert.NotEmpty(material.Effects);
+            });
+        }
+
+        [Fact]
+        public void InstancedModelsQueueTheirMatricesAndTheInstanceDrawsThemOnce()
+        {
+            _game.InScene(scene =>
+            {
+                CameraComponent camera = Camera(scene);
+                GraphicsInstance instance = new GraphicsInstance(@"Models\Mine");
+                instance.SetEffect(SceneManager.ContentManager.Load<Effect>(@"Effects\InstanceAmbiantLighting"));
+                scene.AddComponent("Mines", instance);
+                for (int i = 0; i < 2; i++)
+                {
+                    Entity mine = new Entity { Name = "Mine" };
+                    mine.Transform.Position = new Vector3(i * 30 - 15, 0, -80);
+                    ModelRenderer renderer = new ModelRenderer();
+                    renderer.Set(new InstanceModel(instance));
+                    mine.Add(renderer);
+                    scene.AddEntity(mine);
+                }
+
+                int one = _game.LitPixels(() => { foreach (Entity e in scene.GetNamedEntity("Mine")) { e.Draw(Frame, camera); break; } instance.Draw(Frame, camera); });
+                int both = _game.LitPixels(() => { foreach (Entity e in scene.GetNamedEntity("Mine")) e.Draw(Frame, camera); instance.Draw(Frame, camera); });
+                int none = _game.LitPixels(() => instance.Draw(Frame, camera));
+
+                Assert.True(one > 100);
+                Assert.InRange(both, one * 2 - 20, one * 2 + 20);
+                Assert.Equal(0, none);
+                Assert.Equal(instance.Bounds, new InstanceModel(instance).Bounds);
+            });
+        }
+
+        [Fact]
+        public void TheSkyFillsTheViewBehindEverythingAndIsDisposedHarmlessly()
+        {
+            _game.InScene(scene =>
+            {
+                CameraComponent camera = Camera(scene);
+                TextureCube nebula = SceneManager.ContentManager.Load<TextureCube>(@"Textures\Nebula2");
+                scene.EnableSkybox(nebula);
+                ISkybox sky = scene.Skybox;
+                int covered = _game.LitPixels(() => sky.Draw(Frame, Device, camera));
+                scene.EnableSkybox(SceneManager.ContentManager.Load<Texture2D>(@"Textures\HealthBar"));
+                int flat = _game.LitPixels(() => scene.Skybox.Draw(Frame, Device, camera));
+
+                sky.Dispose();
+                sky.Dispose();
+                scene.Skybox.Dispose();
+                scene.Skybox.Dispose();
+
+                Assert.Equal(320 * 180, covered);
+                Assert.Equal(320 * 180, flat);
+                Assert.False(nebula.IsDisposed);
+            });
+        }
+    }
+}
