@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using TalmeVo.Framework;
 using TalmeVo.Framework.Physics.Collision;
+using TalmeVo.Framework.ScreenManagement;
 using RAD_Infinitum;
 using Xunit;
 
@@ -168,6 +169,40 @@ namespace RADInfinitum.Tests
             Frames(frames);
             Pad.Buttons = 0;
             Frames(frames);
+        }
+
+        /// <summary>
+        /// Takes every screen off the stack.
+        /// </summary>
+        public void ClearScreens()
+        {
+            Run(() =>
+            {
+                foreach (GameScreen screen in ScreenManager.GetScreens())
+                    ScreenManager.RemoveScreen(screen);
+            });
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds, or fails after the given number of frames.
+        /// </summary>
+        public void Until(Func<bool> condition, int frames, string what)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (Run(condition))
+                    return;
+                Frames(1);
+            }
+            Assert.Fail("Not reached in " + frames + " frames: " + what);
+        }
+
+        /// <summary>
+        /// The screen of that type on the stack, or null.
+        /// </summary>
+        public T Screen<T>() where T : GameScreen
+        {
+            return Run(() => ScreenManager.GetScreens().OfType<T>().LastOrDefault());
         }
 
         public void Dispose()
