@@ -10,6 +10,7 @@ using TalmeVo.Framework;
 using TalmeVo.Framework.Physics.Collision;
 using TalmeVo.Framework.ScreenManagement;
 using RAD_Infinitum;
+using RAD_Infinitum.Screens;
 using Xunit;
 
 namespace RADInfinitum.Tests
@@ -47,6 +48,40 @@ namespace RADInfinitum.Tests
                 _platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
                 _pollEvents = _platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
                 Game.RunOneFrame();
+            });
+            Frames(2);
+            StartScreens = Run(() => ScreenManager.GetScreens());
+        }
+
+        /// <summary>
+        /// The screens the game showed once it had started.
+        /// </summary>
+        public GameScreen[] StartScreens { get; private set; }
+
+        /// <summary>
+        /// Goes back to the title as the game's own quit path does, and waits for the splash.
+        /// </summary>
+        public void ToTitle()
+        {
+            Pad.Buttons = 0;
+            Pad.LeftStick = Pad.RightStick = Vector2.Zero;
+            Pad.LeftTrigger = Pad.RightTrigger = 0;
+            Run(() => ScreenManager.Load(false, null, new MainBackground(), new StartSplash()));
+            Until(() => ScreenManager.GetScreens().Length == 2 && ScreenManager.GetScreens()[1] is StartSplash, 90, "the title");
+            Frames(3);
+        }
+
+        /// <summary>
+        /// The colour at the middle of what was last drawn.
+        /// </summary>
+        public Color CentrePixel()
+        {
+            return Run(() =>
+            {
+                Color[] pixel = new Color[1];
+                Rectangle centre = new Rectangle(Game.GraphicsDevice.PresentationParameters.BackBufferWidth / 2, Game.GraphicsDevice.PresentationParameters.BackBufferHeight / 2, 1, 1);
+                Game.GraphicsDevice.GetBackBufferData(centre, pixel, 0, 1);
+                return pixel[0];
             });
         }
 
