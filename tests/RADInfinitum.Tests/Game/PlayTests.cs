@@ -1,0 +1,101 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using RAD_Infinitum;
+using RAD_Infinitum.Screens;
+using TalmeVo.Framework;
+using TalmeVo.Framework.ScreenManagement;
+using Xunit;
+using MessageBox = TalmeVo.Framework.ScreenManagement.MessageBox;
+
+namespace RADInfinitum.Tests.Game
+{
+    /// <summary>
+    /// The gameplay jobs, played through the virtual pad in level one.
+    /// </summary>
+    [Collection("Game")]
+    public class PlayTests
+    {
+        private readonly GameFixture _game;
+
+        public PlayTests(GameFixture game)
+        {
+            _game = game;
+            _game.ToTitle();
+            _game.Press(Buttons.Start);
+            _game.Press(Buttons.A);
+            _game.Press(Buttons.A);
+            _game.Until(() => SceneManager.CurrentScene == SceneObject.SCENE_1 && GameSettings.GameMode == GameMode.OpenWorld, 900, "level one");
+            _game.Frames(3);
+        }
+
+        private Entity Player()
+        {
+            return _game.Run(() => SceneManager.GetScene(SceneManager.CurrentScene).GetNamedEntity("Player")[0]);
+        }
+
+        private int Enabled(string name)
+        {
+            return _game.Run(() => SceneManager.GetScene(SceneManager.CurrentScene).GetNamedEntity(name).Count(e => e.Enabled));
+        }
+
+        [Fact]
+        public void StartPausesAndResumesAndBackQuitsToTheTitle()
+        {
+            _game.Press(Buttons.Start);
+            Assert.NotNull(_game.Screen<OptionsMenuScreen>());
+            Assert.False(_game.Run(() => SceneManager.IsActive));
+            Vector3 paused = Player().Transform.Position;
+            _game.Frames(5);
+            Assert.Equal(paused, Player().Transform.Position);
+
+            _game.Press(Buttons.B);
+            _game.Until(() => _game.Screen<OptionsMenuScreen>() == null && SceneManager.IsActive, 60, "play resumed");
+            _game.Frames(5);
+            Assert.NotEqual(paused, Player().Transform.Position);
+
+            _game.Press(Buttons.Back);
+            Assert.NotNull(_game.Screen<MessageBox>());
+            _game.Press(Buttons.A);
+            _game.Until(() => _game.Screen<StartSplash>() != null && _game.Screen<PlayingScreen>() == null, 120, "the title");
+        }
+
+        [Fact]
+        public void TheTriggersFireBoltsAndXFiresAMissileSalvo()
+        {
+            Assert.Equal(0, Enabled("Bolt"));
+            _game.Pad.RightTrigger = 1;
+            _game.Frames(10);
+            _game.Pad.RightTrigger = 0;
+            Assert.True(Enabled("Bolt") > 0);
+            Assert.True(HUD.BlastersSpent > 0);
+
+            Assert.Equal(0, Enabled("Missile"));
+            _game.Press(Buttons.X);
+            Assert.Equal(3, Enabled("Missile"));
+            Assert.Equal(1f, HUD.MissilesFired);
+        }
+
+        [Fact]
+        public void ABoostOutrunsCruisingAndARollSlidesSideways()
+        {
+            Vector3 start = Player().Transform.Position;
+            _game.Frames(10);
+            float cruise = Vector3.Distance(start, Player().Transform.Position);
+            start = Player().Transform.Position;
+            _game.Pad.Buttons = Buttons.A;
+            _game.Frames(10);
+            _game.Pad.Buttons = 0;
+            float boost = Vector3.Distance(start, Player().Transform.Position);
+            Assert.True(boost > cruise * 1.5f, "boost " + boost + ", cruise " + cruise);
+
+            _game.Frames(60);
+            start = Player().Transform.Position;
+            _game.Pad.RightStick = new Vector2(1, 0);
+            _game.Frames(3);
+            _game.Pad.RightStick = Vector2.Zero;
+            _game.Frames(20);
+            Assert.True(Player().Transform.Position.X - start.X > 5, "slid " + (Player().Transform.Position.X - start.X));
+        }
+    }
+}
