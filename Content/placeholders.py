@@ -328,7 +328,7 @@ def sphere(radius, rings=6, segments=10):
     for i in range(rings):
         for j in range(segments):
             a, b = i * (segments + 1) + j, (i + 1) * (segments + 1) + j
-            indices += [a, b, a + 1, a + 1, b, b + 1]
+            indices += [a, a + 1, b, a + 1, b + 1, b]
     return vertices, indices
 
 

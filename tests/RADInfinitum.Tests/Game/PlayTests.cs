@@ -77,6 +77,29 @@ namespace RADInfinitum.Tests.Game
         }
 
         [Fact]
+        public void ADroneHitByBoltsExplodes()
+        {
+            Entity drone = _game.Run(() =>
+            {
+                Entity player = Player();
+                Entity target = SceneManager.GetScene(SceneManager.CurrentScene).GetNamedEntity("Drone")[0];
+                target.Enabled = true;
+                target.Visible = true;
+                target.Transform.Position = player.Transform.Position + player.Transform.GetRotationMatrix().Forward * 80;
+                return target;
+            });
+            TalmeVo.Framework.Graphics.GPUParticles.ParticleEffectComponent blast =
+                (TalmeVo.Framework.Graphics.GPUParticles.ParticleEffectComponent)drone["ParticleEffectComponent"];
+            Assert.False(blast.Enabled);
+
+            _game.Pad.RightTrigger = 1;
+            _game.Until(() => blast.Enabled, 60, "the drone hit");
+            _game.Pad.RightTrigger = 0;
+            // The explosion burns for a second, then the drone is gone.
+            _game.Until(() => !drone.Enabled, 90, "the drone destroyed");
+        }
+
+        [Fact]
         public void ABoostOutrunsCruisingAndARollSlidesSideways()
         {
             Vector3 start = Player().Transform.Position;
