@@ -92,7 +92,7 @@ namespace RADInfinitum.Tests.Game
                 IServiceProvider services = _game.Game.Services;
                 Assert.Equal(400, ResourceHandler.Load<Texture2D>(services, "xboxbuttons").Width);
                 Assert.Equal(300, ResourceHandler.Load<Texture2D>(services, "pc_keys").Height);
-                Assert.True(ResourceHandler.Load<SpriteFont>(services, "defaultfont").Characters.Contains('~'));
+                Assert.Contains('~', ResourceHandler.Load<SpriteFont>(services, "defaultfont").Characters);
                 Assert.Null(ResourceHandler.Load<Texture2D>(services, "no_such_resource"));
             });
         }
