@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using TalmeVo.Framework;
 using TalmeVo.Framework.Graphics;
 using TalmeVo.Framework.Graphics.Primitives;
+using TalmeVo.Framework.Graphics.RenderEffects;
 using TalmeVo.Framework.Interfaces;
 using Xunit;
 
@@ -56,6 +58,84 @@ namespace RADInfinitum.Tests.Graphics
 
                 Assert.Equal(200, small);
                 Assert.Equal(800, large);
+            });
+        }
+
+        /// <summary>
+        /// An effect that holds only the named float parameters ("Name:columns"), in MonoGame's
+        /// effect format, for settings that set parameters on whatever effect they are given.
+        /// </summary>
+        private static Effect EffectWith(params string[] parameters)
+        {
+            MemoryStream body = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(body);
+            writer.Write(0);
+            writer.Write(0);
+            writer.Write(parameters.Length);
+            foreach (string parameter in parameters)
+            {
+                string[] parts = parameter.Split(':');
+                byte columns = byte.Parse(parts[1]);
+                writer.Write(new byte[] { (byte)(columns == 1 ? 0 : 1), 3 });
+                writer.Write(parts[0]);
+                writer.Write("");
+                writer.Write(0);
+                writer.Write(new byte[] { 1, columns });
+                writer.Write(0);
+                writer.Write(0);
+                for (int i = 0; i < columns; i++)
+                    writer.Write(0f);
+            }
+            writer.Write(1);
+            writer.Write("Technique1");
+            writer.Write(0);
+            writer.Write(0);
+            MemoryStream file = new MemoryStream();
+            BinaryWriter header = new BinaryWriter(file);
+            header.Write("MGFX".ToCharArray());
+            header.Write(new byte[] { 10, 0 });
+            header.Write(string.Join(",", parameters).GetHashCode());
+            header.Write(body.ToArray());
+            header.Write("MGFX".ToCharArray());
+            return new Effect(Device, file.ToArray());
+        }
+
+        [Fact]
+        public void RenderEffectsSetTheirParametersAndOverlaysForTheBatch()
+        {
+            _game.Run(() =>
+            {
+                SpriteBatch batch = new SpriteBatch(Device);
+                Texture2D overlay = SceneManager.ContentManager.Load<Texture2D>(@"Textures\Drone_glow");
+                GameTime time = new GameTime(System.TimeSpan.FromSeconds(MathHelper.PiOver2), System.TimeSpan.Zero);
+
+                DropShadowEffect shadow = new DropShadowEffect(EffectWith("Colour:4", "Direction:2")) { Colour = new Color(255, 102, 0, 51) };
+                shadow.Begin(time, batch, Matrix.Identity);
+                shadow.End(batch);
+                Assert.Equal(new Vector4(1, 0.4f, 0, 0.2f), shadow.Effect.Parameters["Colour"].GetValueVector4());
+                Assert.Equal(new Vector2(-1, -1), shadow.Effect.Parameters["Direction"].GetValueVector2());
+
+                DesaturationEffect grey = new DesaturationEffect(EffectWith("Colour:3", "Saturation:1"), 0.25f);
+                grey.Begin(time, batch, Matrix.Identity);
+                grey.End(batch);
+                Assert.Equal(0.25f, grey.Effect.Parameters["Saturation"].GetValueSingle());
+                Assert.Equal(1f, Vector3.Dot(grey.Effect.Parameters["Colour"].GetValueVector3(), Vector3.One), 3);
+
+                CloakingEffect cloak = new CloakingEffect(EffectWith("DisplacementScroll:2", "Opacity:1"), overlay);
+                cloak.Begin(time, batch, Matrix.Identity);
+                Assert.Same(overlay, Device.Textures[1]);
+                cloak.End(batch);
+                Assert.Null(Device.Textures[1]);
+                Assert.Equal(1f, cloak.Effect.Parameters["DisplacementScroll"].GetValueVector2().X, 3);
+
+                DisappearEffect vanish = new DisappearEffect(EffectWith("OverlayScroll:2", "Opacity:1"), overlay);
+                vanish.Begin(time, batch, Matrix.Identity);
+                Assert.Same(overlay, Device.Textures[1]);
+                vanish.End(batch);
+                NormalMapEffect bumps = new NormalMapEffect(EffectWith("LightDirection:3"), overlay);
+                bumps.Begin(time, batch, Matrix.Identity);
+                bumps.End(batch);
+                Assert.Equal(new Vector3(0, 0, 0.6f), bumps.Effect.Parameters["LightDirection"].GetValueVector3());
             });
         }
 
