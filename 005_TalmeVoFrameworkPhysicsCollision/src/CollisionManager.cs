@@ -355,7 +355,7 @@ namespace TalmeVo.Framework.Physics.Collision
 		/// <summary>
 		/// Counts the collision passes run so far; colliders turn each pass into events once.
 		/// </summary>
-		public static int Pass
+		internal static int Pass
 		{
 			get { return _pass; }
 		}

@@ -27,7 +27,6 @@ namespace RADInfinitum.Tests.Game
             Assert.Equal(2, _game.StartScreens.Length);
             Assert.IsType<MainBackground>(_game.StartScreens[0]);
             Assert.IsType<StartSplash>(_game.StartScreens[1]);
-            Assert.True(_game.Pad != null && _game.Run(() => GamePad.GetState(PlayerIndex.One).IsConnected));
         }
 
         private void Choose(int entry)

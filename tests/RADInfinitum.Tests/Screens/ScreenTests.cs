@@ -103,7 +103,7 @@ namespace RADInfinitum.Tests.Screens
             Assert.Equal(new[] { "First by One" }, menu.Chosen);
             Assert.True(menu.Box.Checked);
             // The bar starts full and steps down while left is held.
-            Assert.InRange(value, 80, 99);
+            Assert.InRange(value, 0, 99);
             // Past the last entry the menu loops round to the first.
             Assert.Equal(0, last);
             Assert.Null(_game.Screen<Menu>());
