@@ -450,52 +450,8 @@ namespace TalmeVo.Framework.Physics.Collision
 				Collider[] visibleColliders = GetVisibleColliders(camera, tag);
 				Ray pickRay = GetPickRay(position.X, position.Y, camera);
 
-				// Instantiate a new integer to store the 
-				// index of the colliderList for checking later.
-				int collider = -1;
-
-				// Store distance as the max value so that when
-				// a collision occurs, it is the lowest distance.
-				float distance = float.MaxValue;
-
-				for (int i = 0; i < visibleColliders.Length; i++)
-				{
-					CubeCollider cube = visibleColliders[i] as CubeCollider;
-					SphereCollider sphere = visibleColliders[i] as SphereCollider;
-					if (cube != null)
-					{
-						float? result = pickRay.Intersects(cube.Bounds);
-						// Ray.Intersects returns null on a miss. Because the comparison is strict,
-						// the earlier collider wins when two distances are equal.
-						if (result != null && result < distance)
-						{
-							distance = (float)result;
-							collider = i;
-						}
-					}
-					else if (sphere != null)
-					{
-						float? result2 = pickRay.Intersects(sphere.Bounds);
-						if (result2 != null && result2 < distance)
-						{
-							distance = (float)result2;
-							collider = i;
-						}
-					}
-				}
-
-				if (collider > -1)
-				{
-					Collider clickedCollider = visibleColliders[collider];
-					visibleColliders = null;
-					return clickedCollider;
-				}
-				else
-				{
-					visibleColliders = null;
-					return null;
-				}
-
+				float distance;
+				return NearestAlongRay(pickRay, visibleColliders, out distance);
 			}
 			else
 			{
@@ -507,8 +463,6 @@ namespace TalmeVo.Framework.Physics.Collision
 		{
 			if (_instance != null)
 			{
-				Collider result = null;
-
 				distance = float.MaxValue;
 
 				if (!SceneManager.IsActive)
@@ -524,39 +478,10 @@ namespace TalmeVo.Framework.Physics.Collision
 					return null;
 				}
 
-				// The nearest hit along the ray wins, as in SelectCollider; only cube and sphere
-				// colliders of enabled entities can be hit.
-				Ray ray = new Ray(position, Vector3.Normalize(direction));
 				lock (_instance._colliderList)
 				{
-					foreach (Collider collider in _instance._colliderList[scene][intTag])
-					{
-						if (!collider.Parent.Enabled)
-						{
-							continue;
-						}
-
-						CubeCollider cube = collider as CubeCollider;
-						SphereCollider sphere = collider as SphereCollider;
-						float? hit = null;
-						if (cube != null)
-						{
-							hit = ray.Intersects(cube.Bounds);
-						}
-						else if (sphere != null)
-						{
-							hit = ray.Intersects(sphere.Bounds);
-						}
-
-						if (hit != null && hit < distance)
-						{
-							distance = (float)hit;
-							result = collider;
-						}
-					}
+					return NearestAlongRay(new Ray(position, Vector3.Normalize(direction)), _instance._colliderList[scene][intTag], out distance);
 				}
-
-				return result;
 			}
 
 			throw new NullReferenceException("CollisionManager has not been initialised");
@@ -581,6 +506,44 @@ namespace TalmeVo.Framework.Physics.Collision
 
 
 		// ---- PRIVATE METHODS ----
+		/// <summary>
+		/// Returns the collider of an enabled entity that the ray hits first, and how far along
+		/// the ray; only cube and sphere colliders can be hit. Because the comparison is strict,
+		/// the earlier collider wins when two distances are equal.
+		/// </summary>
+		private static Collider NearestAlongRay(Ray ray, IEnumerable<Collider> colliders, out float distance)
+		{
+			Collider nearest = null;
+			distance = float.MaxValue;
+			foreach (Collider collider in colliders)
+			{
+				if (!collider.Parent.Enabled)
+				{
+					continue;
+				}
+
+				CubeCollider cube = collider as CubeCollider;
+				SphereCollider sphere = collider as SphereCollider;
+				// Ray.Intersects returns null on a miss.
+				float? hit = null;
+				if (cube != null)
+				{
+					hit = ray.Intersects(cube.Bounds);
+				}
+				else if (sphere != null)
+				{
+					hit = ray.Intersects(sphere.Bounds);
+				}
+
+				if (hit != null && hit < distance)
+				{
+					distance = (float)hit;
+					nearest = collider;
+				}
+			}
+			return nearest;
+		}
+
 
 		private static Ray GetPickRay(float startX, float startY, CameraComponent camera)
 		{
