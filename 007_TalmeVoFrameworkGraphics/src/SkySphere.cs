@@ -36,11 +36,13 @@ namespace TalmeVo.Framework.Graphics
 
         public void Draw(GameTime gameTime, GraphicsDevice graphicsDevice, CameraComponent camera)
         {
-            if (_sphere == null)
-                _sphere = new SpherePrimitive(graphicsDevice, 2.0f);
             // The sphere is seen from inside and sits behind everything, so nothing is culled and
             // no depth is written.
-            _sphere.RasterizerState = RasterizerState.CullNone;
+            if (_sphere == null)
+            {
+                _sphere = new SpherePrimitive(graphicsDevice, 2.0f);
+                _sphere.RasterizerState = RasterizerState.CullNone;
+            }
             graphicsDevice.DepthStencilState = DepthStencilState.None;
             graphicsDevice.BlendState = BlendState.Opaque;
             Vector3 eye = Matrix.Invert(camera.View).Translation;
