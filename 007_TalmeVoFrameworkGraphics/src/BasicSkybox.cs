@@ -60,7 +60,9 @@ namespace TalmeVo.Framework.Graphics
             graphicsDevice.DepthStencilState = DepthStencilState.None;
             graphicsDevice.BlendState = BlendState.Opaque;
             Vector3 eye = Matrix.Invert(camera.View).Translation;
-            _effect.World = Matrix.CreateTranslation(eye);
+            // Scaled to half the far plane: every face lies beyond the near plane and every
+            // corner short of the far plane, whichever way the camera faces.
+            _effect.World = Matrix.CreateScale(camera.FarPlaneDistance / 2) * Matrix.CreateTranslation(eye);
             _effect.View = camera.View;
             _effect.Projection = camera.Projection;
             foreach (EffectPass pass in _effect.CurrentTechnique.Passes)

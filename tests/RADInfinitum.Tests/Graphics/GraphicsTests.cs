@@ -265,7 +265,10 @@ namespace RADInfinitum.Tests.Graphics
         {
             _game.InScene(scene =>
             {
+                // Turned 30 degrees and pitched 20, so the view looks into a corner of the sky.
                 CameraComponent camera = Camera(scene);
+                camera.Transform.Rotation = new Vector3(MathHelper.ToRadians(20), MathHelper.ToRadians(30), 0);
+                camera.Update(Frame);
                 TextureCube nebula = SceneManager.ContentManager.Load<TextureCube>(@"Textures\Nebula2");
                 scene.EnableSkybox(nebula);
                 ISkybox sky = scene.Skybox;
