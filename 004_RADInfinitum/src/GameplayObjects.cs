@@ -1196,6 +1196,8 @@ namespace RAD_Infinitum
                 if (HUD.OobCountdown < 0.0f)
                 {
                     HUD.OobCountdown = 10.0f;
+                    // As on a hull death, the death scene restarts the level recorded here.
+                    AfterJumpScene = SceneManager.CurrentScene;
                     // Survival mode goes to the wave death scene, and every other mode goes to the
                     // normal death scene.
                     if (GameSettings.GameMode != GameMode.Survival)

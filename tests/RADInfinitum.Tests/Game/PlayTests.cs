@@ -100,6 +100,17 @@ namespace RADInfinitum.Tests.Game
         }
 
         [Fact]
+        public void AnOutOfBoundsDeathRestartsTheLevelItHappenedIn()
+        {
+            // An earlier game that reached the last level leaves it behind.
+            GameplayObjects.AfterJumpScene = SceneObject.SCENE_8;
+            _game.Run(() => Player().Transform.Position = new Vector3(0, 0, 30000));
+            _game.Until(() => SceneManager.CurrentScene == SceneObject.DEATH_SCENE, 900, "the out-of-bounds death");
+            _game.Until(() => SceneManager.CurrentScene != SceneObject.DEATH_SCENE && GameSettings.GameMode != GameMode.CutScene, 600, "the death scene over");
+            Assert.Equal(SceneObject.SCENE_1, SceneManager.CurrentScene);
+        }
+
+        [Fact]
         public void ABoostOutrunsCruisingAndARollSlidesSideways()
         {
             Vector3 start = Player().Transform.Position;
