@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using TalmeVo.Framework.Interfaces;
 
@@ -54,8 +55,8 @@ namespace TalmeVo.Framework.AI
         {
             get
             {
-                // A missing name returns null instead of throwing. Behaviours are structs, so the
-                // caller gets a copy, and setting Active on it does not change the stored one.
+                // A missing name returns null instead of throwing. The stored box is returned, so
+                // setting Active on it turns the stored behaviour on or off.
                 if (_behaviourList.ContainsKey(name))
                 {
                     return _behaviourList[name];
@@ -126,9 +127,10 @@ namespace TalmeVo.Framework.AI
                 ai._behaviourList = new Dictionary<string, IBehaviour>();
                 for (int i = 0; i < keys.Length; i++)
                 {
-                    // Struct behaviours are copied by value, but their entity references still
-                    // point to the same targets.
-                    ai._behaviourList.Add(keys[i], values[i]);
+                    // Each boxed struct behaviour is copied into a box of its own, so toggling
+                    // one component's behaviour leaves the other's alone. Their entity references
+                    // still point to the same targets.
+                    ai._behaviourList.Add(keys[i], (IBehaviour)RuntimeHelpers.GetObjectValue(values[i]));
                 }
             }
             if (_decisionTree != null)

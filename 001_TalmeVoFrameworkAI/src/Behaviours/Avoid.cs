@@ -85,14 +85,15 @@ namespace TalmeVo.Framework.AI.Behaviours
                     continue;
                 }
                 Vector3 targetPosition = _targets[i].Transform.Position;
+                float distance = Vector3.Distance(position, targetPosition);
                 // The range is inclusive, so a target exactly Distance away still pushes the
-                // owner.
-                if (Vector3.Distance(position, targetPosition) <= _distance)
+                // owner. A target on the owner's own position gives no direction to push in.
+                if (distance <= _distance && distance > 0)
                 {
-                    // Closer targets give smaller offsets, so the push is biased toward farther
-                    // targets that are still in range. For example, targets 1 and 2 units away on
-                    // opposite sides of the owner net a push of 1 unit away from the farther one.
-                    target += position - targetPosition;
+                    // Each offset is divided by the squared distance, so a target pushes along
+                    // the line from it with a strength of one over its distance, and the nearest
+                    // target weighs the most.
+                    target += (position - targetPosition) / (distance * distance);
                 }
             }
             if (target != Vector3.Zero)

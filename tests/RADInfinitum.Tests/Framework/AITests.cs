@@ -92,6 +92,29 @@ namespace RADInfinitum.Tests.Framework
         }
 
         [Fact]
+        public void AvoidBacksAwayFromTheNearestOfTargetsOnEitherSide()
+        {
+            Entity avoider = At(Vector3.Zero);
+
+            new Avoid(1, 5, At(new Vector3(1, 0, 0)), At(new Vector3(-2, 0, 0))).Apply(Frame, avoider);
+
+            Assert.Equal(new Vector3(-1, 0, 0), avoider.Transform.Position);
+        }
+
+        [Fact]
+        public void TurningOffACloneBehaviourLeavesTheOriginalsOn()
+        {
+            AICore ai = new AICore();
+            ai.AddBehaviour("seek", new Seek(1, At(Vector3.One)));
+            AICore clone = (AICore)ai.Clone();
+
+            clone["seek"].Active = false;
+
+            Assert.False(clone["seek"].Active);
+            Assert.True(ai["seek"].Active);
+        }
+
+        [Fact]
         public void FacingBehavioursTurnTowardsTheirTarget()
         {
             Entity turner = new Entity();
