@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using RAD_Infinitum;
 using TalmeVo.Framework.Input;
 using Xunit;
 
@@ -70,6 +71,28 @@ namespace RADInfinitum.Tests.Framework
             Assert.True(prefixSeen);
             Assert.True(comboSeen);
             Assert.False(comboAgain);
+        }
+
+        [Fact]
+        public void ASequenceCheckedForEveryPlayerNamesThePlayerWhoDidIt()
+        {
+            VirtualGamePad second = _game.Run(() => { VirtualGamePad pad = new VirtualGamePad(_game.Game); _game.Game.Components.Add(pad); return pad; });
+            ButtonSequence combo = new ButtonSequence(false, Buttons.RightShoulder, Buttons.LeftShoulder);
+            PlayerIndex player = PlayerIndex.One;
+            bool seen = false;
+            _game.Frames(20);
+
+            foreach (Buttons step in new[] { Buttons.RightShoulder, Buttons.LeftShoulder })
+            {
+                second.Buttons = step;
+                _game.Frames(3);
+                second.Buttons = 0;
+                _game.Frames(3);
+            }
+            _game.Run(() => { seen = InputManager.CheckSequence(combo, null, out player); _game.Game.Components.Remove(second); });
+
+            Assert.True(seen);
+            Assert.Equal(PlayerIndex.Two, player);
         }
     }
 }
