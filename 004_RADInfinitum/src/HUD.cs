@@ -668,7 +668,7 @@ namespace RAD_Infinitum
                 Vector2 counterPosition = new Vector2(_viewportSafeArea.X, _viewportSafeArea.Y + _viewportSafeArea.Height / 2f - _enemyBar.Height / 2f);
                 string counterID = "Wave " + GameplayObjects.WaveCounter.ToString();
 
-                _spriteBatch.DrawString(_spriteFont14, counterID, counterPosition, Color.Black, 6.32f, xCenter / 2f, 1f,SpriteEffects.None, 0f);
+                _spriteBatch.DrawString(_spriteFont14, counterID, counterPosition, Color.Black, 6.32f, _spriteFont14.MeasureString(counterID) / 2f, 1f,SpriteEffects.None, 0f);
             }
             #endregion
 
@@ -737,8 +737,8 @@ namespace RAD_Infinitum
             Entity[] entity = sceneMain.GetLikeNamedEntity("Camera");
 
             // The first entity whose name matches "Camera" is taken as the camera. Draw does
-            // nothing until this has been set.
-            _cameraEntity = entity[0];
+            // nothing while there is none.
+            _cameraEntity = entity.Length > 0 ? entity[0] : null;
 
             #region Messages
             // A message stays up until its own time has passed. The next queued message then
@@ -864,12 +864,16 @@ namespace RAD_Infinitum
 
                     // The player is read from the first "Player" entity and is never added to the
                     // friendly list. Its position and yaw only change on a refresh tick, so the
-                    // radar and crosshair rotation can lag by up to one refresh interval.
+                    // radar and crosshair rotation can lag by up to one refresh interval. With no
+                    // player the crosshair is not drawn and the radar keeps the last position.
                     if (FriendlyNames[i].Equals("Player"))
                     {
-                        _playerEntity = friends[0];
-                        _playerPosition = friends[0].Transform.Position;
-                        _playerRotation = friends[0].Transform.Rotation.Y;
+                        _playerEntity = friends.Length > 0 ? friends[0] : null;
+                        if (_playerEntity != null)
+                        {
+                            _playerPosition = friends[0].Transform.Position;
+                            _playerRotation = friends[0].Transform.Rotation.Y;
+                        }
                     }
                     else
                         for (int friend = 0; friend < friends.Length; friend++)

@@ -73,13 +73,10 @@ namespace RAD_Infinitum.Behaviours
             Matrix orientation = Matrix.CreateFromYawPitchRoll(rotation3.Y, rotation3.X, rotation3.Z);
 
             #region Fire bolts
-            // BlastersSpent counts frames the trigger is held, not bolts fired, and firing is
-            // still allowed when it equals the maximum, so it can reach the maximum plus one.
+            // BlastersSpent counts bolts fired, and firing is still allowed when it equals the
+            // maximum, so it can reach the maximum plus one.
             if (InputManager.IsDown(Buttons.LeftTrigger, _controllingPlayer, out controllingPlayer) && HUD.BlastersSpent <= HUD.BlastersMaximum)
             {
-                AudioManager.Play("Laser", 0.1f);
-                HUD.BlastersSpent++;
-
                 // Time only accumulates while the trigger is held; the remainder carries over, so
                 // 0.12 s leaves 0.02 s toward the next bolt.
                 _leftElapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -94,6 +91,8 @@ namespace RAD_Infinitum.Behaviours
                     {
                         if (!_boltPool[i].Enabled)
                         {
+                            AudioManager.Play("Laser", 0.1f);
+                            HUD.BlastersSpent++;
                             _boltPool[i].Enabled = true;
                             _boltPool[i].Visible = true;
                             // The bolt spawns 10 units left, 50 ahead and 5 below the ship in its
@@ -108,9 +107,6 @@ namespace RAD_Infinitum.Behaviours
 
             if (InputManager.IsDown(Buttons.RightTrigger, _controllingPlayer, out controllingPlayer) && HUD.BlastersSpent <= HUD.BlastersMaximum)
             {
-                AudioManager.Play("Laser", 0.1f);
-                HUD.BlastersSpent++;
-
                 _rightElapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
                 if (_rightElapsed > _boltFireRate)
@@ -123,6 +119,8 @@ namespace RAD_Infinitum.Behaviours
                     {
                         if (!_boltPool[i].Enabled)
                         {
+                            AudioManager.Play("Laser", 0.1f);
+                            HUD.BlastersSpent++;
                             _boltPool[i].Enabled = true;
                             _boltPool[i].Visible = true;
                             _boltPool[i].Transform.Position = signals + (orientation.Right * 10.0f) + (orientation.Forward * 50.0f) + (orientation.Down * 5.0f);
@@ -166,8 +164,8 @@ namespace RAD_Infinitum.Behaviours
 
                         if (isContained)
                         {
-                            // The first candidate is added here and then reached again by the loop
-                            // below, so the list can hold the same enemy twice.
+                            // The first candidate is added here and is not reached by the branches
+                            // below, so the list holds each enemy once.
                             if (options.Count == 0)
                             {
                                 options.Add(enemies[i]);
@@ -175,7 +173,7 @@ namespace RAD_Infinitum.Behaviours
                             }
                             // Candidates are kept sorted by distance, nearest first, so options[0]
                             // is the closest.
-                            if (options.Count < 3)
+                            else if (options.Count < 3)
                             {
                                 // Iterate to fill say the first two and arrange them
                                 for (int j = 0; j <= options.Count; j++)

@@ -82,7 +82,13 @@ namespace RAD_Infinitum.Components
       _spriteSource = spriteSource;
     }
 
-    public override void Dispose() { }
+    public override void Dispose()
+    {
+      // The batch is released, and a renderer that is added again loads a new one.
+      if (_spriteBatch != null)
+        _spriteBatch.Dispose();
+      _loaded = false;
+    }
 
     // IDrawableComponent
     public void Draw(GameTime gameTime, CameraComponent camera)
@@ -134,8 +140,10 @@ namespace RAD_Infinitum.Components
 
     public override EntityComponent Clone()
     {
-      // The clone shares the same sprite instance and starts its own lifetime at zero.
-      return new ProjectedSpriteRenderer(_spriteSource) { _drawOrder = _drawOrder, _loaded = _loaded, _visible = _visible, _sprite = _sprite };
+      // The clone shares the same sprite instance, gets a batch and transform of its own, and
+      // starts its own lifetime at zero.
+      return new ProjectedSpriteRenderer(_spriteSource) { _drawOrder = _drawOrder, _loaded = _loaded, _visible = _visible, _sprite = _sprite,
+        _spriteBatch = _spriteBatch == null ? null : new SpriteBatch(_spriteBatch.GraphicsDevice), Transform = Transform.Clone() };
     }
 
     // IDrawableComponent

@@ -1525,7 +1525,7 @@ namespace RAD_Infinitum.Screens
             {
                 for (int j = -3; j < 3; j++)
                 {
-                    for (int k = 3; k < -3; k++)
+                    for (int k = -3; k < 3; k++)
                     {
                         if (r.NextDouble() < 0.2)
                         {
@@ -1973,8 +1973,8 @@ namespace RAD_Infinitum.Screens
                         }
                         if (val)
                         {
-                            waypoints[3].Enabled = true;
-                            waypoints[3].Visible = true;
+                            waypoints[4].Enabled = true;
+                            waypoints[4].Visible = true;
                             own.Enabled = false;
                             own.Visible = false;
                         }

@@ -2,8 +2,10 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using RAD_Infinitum;
+using RAD_Infinitum.Behaviours;
 using RAD_Infinitum.Screens;
 using TalmeVo.Framework;
+using TalmeVo.Framework.AI;
 using TalmeVo.Framework.ScreenManagement;
 using Xunit;
 using MessageBox = TalmeVo.Framework.ScreenManagement.MessageBox;
@@ -63,17 +65,52 @@ namespace RADInfinitum.Tests.Game
         [Fact]
         public void TheTriggersFireBoltsAndXFiresAMissileSalvo()
         {
+            // On the hardest difficulty the blasters recharge slowest.
+            int difficulty = GameSettings.Difficulty;
+            GameSettings.Difficulty = 3;
             Assert.Equal(0, Enabled("Bolt"));
             _game.Pad.RightTrigger = 1;
             _game.Frames(10);
             _game.Pad.RightTrigger = 0;
+            GameSettings.Difficulty = difficulty;
             Assert.True(Enabled("Bolt") > 0);
-            Assert.True(HUD.BlastersSpent > 0);
+            // Blaster charge goes on bolts launched, not on frames the trigger is held.
+            Assert.True(HUD.BlastersSpent <= Enabled("Bolt"), "spent " + HUD.BlastersSpent + " on " + Enabled("Bolt") + " bolts");
 
+            // The only enemy in view is locked by one missile; the others fly on untargeted.
+            Entity drone = _game.Run(() =>
+            {
+                Scene scene = SceneManager.GetScene(SceneManager.CurrentScene);
+                foreach (string name in HUD.EnemyNames)
+                    foreach (Entity enemy in scene.GetNamedEntity(name))
+                        enemy.Enabled = false;
+                Entity target = scene.GetNamedEntity("Drone")[0];
+                target.Enabled = true;
+                target.Transform.Position = Player().Transform.Position + Player().Transform.GetRotationMatrix().Forward * 1000 + Vector3.Up * 300;
+                return target;
+            });
             Assert.Equal(0, Enabled("Missile"));
             _game.Press(Buttons.X);
             Assert.Equal(3, Enabled("Missile"));
             Assert.Equal(1f, HUD.MissilesFired);
+            Assert.Equal(1, _game.Run(() => SceneManager.GetScene(SceneManager.CurrentScene).GetNamedEntity("Missile")
+                .Count(m => ((MissileFiredBehaviour)((AICore)m["AICore"])["Main Behaviour"]).Target == drone)));
+            Assert.True(drone.Contains("ProjectedSpriteRenderer"));
+        }
+
+        [Fact]
+        public void TheHUDCarriesOnThroughASceneWithNoCameraOrPlayer()
+        {
+            _game.InScene(scene => _game.Frames(5));
+            _game.Frames(5);
+        }
+
+        [Fact]
+        public void LevelSixHasItsAsteroidField()
+        {
+            _game.Run(() => GameplayObjects.NextScene = SceneObject.SCENE_6);
+            _game.Until(() => SceneManager.CurrentScene == SceneObject.SCENE_6, 300, "level six");
+            Assert.True(Enabled("Asteroid") > 0);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using RAD_Infinitum;
 using RAD_Infinitum.Screens;
 using TalmeVo.Framework;
+using TalmeVo.Framework.Physics.Collision;
 using TalmeVo.Framework.ScreenManagement;
 using Xunit;
 using MessageBox = TalmeVo.Framework.ScreenManagement.MessageBox;
@@ -110,6 +111,15 @@ namespace RADInfinitum.Tests.Game
                 _game.Press(Buttons.A);
                 _game.Until(() => SceneManager.CurrentScene == SceneObject.SCENE_9 && GameSettings.GameMode == GameMode.Survival, 900, "survival");
                 Assert.Equal(1, GameplayObjects.WaveCounter);
+
+                // The next wave rebuilds the level, and the last wave's entities collide no more.
+                Entity waypoint = _game.Run(() => SceneManager.GetScene(SceneObject.SCENE_9).GetNamedEntity("Waypoint")[0]);
+                _game.Run(() => { GameplayObjects.NextScene = SceneObject.JUMP_SCENE_OUT; GameplayObjects.AfterJumpScene = SceneObject.SCENE_9; });
+                _game.Until(() => SceneManager.CurrentScene != SceneObject.SCENE_9, 60, "the jump out");
+                _game.Run(() => waypoint.Transform.Position = new Vector3(0, 20000, 0));
+                _game.Until(() => SceneManager.CurrentScene == SceneObject.SCENE_9 && GameplayObjects.WaveCounter == 2, 900, "the second wave");
+                float distance;
+                Assert.Null(_game.Run(() => CollisionManager.ClosestCollider(new Vector3(0, 19000, 0), Vector3.Up, IFFTag.General, out distance)));
             }
             finally
             {

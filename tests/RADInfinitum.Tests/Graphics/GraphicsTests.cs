@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using RAD_Infinitum.Components;
 using TalmeVo.Framework;
 using TalmeVo.Framework.Graphics;
 using TalmeVo.Framework.Graphics.Primitives;
@@ -38,6 +39,27 @@ namespace RADInfinitum.Tests.Graphics
         private static GraphicsDevice Device
         {
             get { return SceneManager.GraphicsDevice; }
+        }
+
+        [Fact]
+        public void AClonedProjectedSpriteDrawsAtItsOwnOffset()
+        {
+            _game.InScene(scene =>
+            {
+                CameraComponent camera = Camera(scene);
+                Entity marked = new Entity();
+                marked.Transform.Position = new Vector3(0, 0, -100);
+                ProjectedSpriteRenderer marker = new ProjectedSpriteRenderer(@"Textures\MissileTarget");
+                marker.Transform.Position = new Vector3(20, 0, 0);
+                marked.Add(marker);
+                scene.AddEntity(marked);
+                Entity copy = marked.Clone();
+                Vector3 expected = camera.Viewport.Project(new Vector3(20, 0, -100), camera.Projection, camera.View, Matrix.Identity);
+
+                copy.Draw(Frame, camera);
+
+                Assert.Equal(new Vector2(expected.X, expected.Y), ((ProjectedSpriteRenderer)copy["ProjectedSpriteRenderer"]).Sprite.Position);
+            });
         }
 
         [Fact]
