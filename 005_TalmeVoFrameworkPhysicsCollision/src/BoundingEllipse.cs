@@ -86,10 +86,10 @@ namespace TalmeVo.Framework.Physics.Collision
 				// Perform a reduced scale calculation.
 				Vector2 posRadius = point - (_position + _size/2);
 				posRadius.Normalize();
-				// This estimates the distance from the centre to the border in the point's
-				// direction as |unit direction * size| / 2. Example: size (10,4) gives 5 along
-				// (1,0) and 2 along (0,1).
-				float scale = (posRadius * _size).Length() / 2;
+				// This is the distance from the centre to the border in the point's direction,
+				// (width * height / 2) / |(x * height, y * width)| for the unit direction (x, y).
+				// Example: size (10,4) gives 5 along (1,0) and 2 along (0,1).
+				float scale = _size.X * _size.Y / 2 / (posRadius * new Vector2(_size.Y, _size.X)).Length();
 
 				return (distance <= scale);
 			}
@@ -119,15 +119,15 @@ namespace TalmeVo.Framework.Physics.Collision
 			// In between, the code finds other's border point along the line between the centres,
 			// then this ellipse's extent toward that point, and compares their sum with the centre
 			// distance.
-			Vector2 scale = normalDifference * other._size;
-			float radius2 = scale.Length() / 2; //Get the distance from the centreof the BoundingCircle origin, to intersection between the border and the normalDifference.
+			Vector2 scale = normalDifference * new Vector2(other._size.Y, other._size.X);
+			float radius2 = other._size.X * other._size.Y / 2 / scale.Length(); //Get the distance from the centreof the BoundingCircle origin, to intersection between the border and the normalDifference.
 			Vector2 intersection = posB + normalDifference * radius2; //Get the point where the normalDifference intersects with the border of the BoundingCircle
 
 			Vector2 toIntersect = intersection - posA;
 			toIntersect.Normalize(); //Normalize
 
 			// Perform a reduced scale calculation.
-			float scale2 = (toIntersect * _size).Length() / 2; 
+			float scale2 = _size.X * _size.Y / 2 / (toIntersect * new Vector2(_size.Y, _size.X)).Length(); 
 
 			return distance <= scale2 + radius2; //If the distance is smaller than the scale + the distance to the dfference, it is colliding
 		}
@@ -166,10 +166,9 @@ namespace TalmeVo.Framework.Physics.Collision
 					return true;
 				}
 
-				// With no corner inside, this falls back to comparing the centre distance with
-				// half the sum of each shape's largest dimension.
-				if (Vector2.Distance(posA, posB) >
-						(Math.Max(_size.X, _size.Y) + Math.Max(other.Width, other.Height)) / 2)
+				// With no corner inside, the rectangle's point nearest the centre decides: the
+				// ellipse holds some point of the rectangle only if it holds that one.
+				if (!Contains(Vector2.Clamp(posA, VectorA, VectorD)))
 					return false;
 
 				return true;

@@ -84,9 +84,9 @@ namespace TalmeVo.Framework.Physics.Collision
 				return false;
 			}
 
-			// This needs exact float equality with y = slope * x + intercept; no tolerance is
-			// applied.
-			if (point.Y == _slope * point.X + _yIntercept)
+			// The point is on the line when its distance from it, the cross product over the
+			// length, is within a thousandth, so vertical lines and rounding are taken too.
+			if (Math.Abs((_endPosition.X - _startPosition.X) * (point.Y - _startPosition.Y) - (_endPosition.Y - _startPosition.Y) * (point.X - _startPosition.X)) <= 0.001f * _length)
 			{
 				return true;
 			}
@@ -266,6 +266,13 @@ namespace TalmeVo.Framework.Physics.Collision
 				int top = (int)Math.Max(Top, ellipse.Top);
 				int right = (int)Math.Min(Right, ellipse.Right);
 				int bottom = (int)Math.Min(Bottom, ellipse.Bottom);
+
+				// A vertical or horizontal line's box is the line itself, so the ellipse test
+				// above settles it.
+				if (float.IsInfinity(_slope) || _slope == 0)
+				{
+					return true;
+				}
 
 				// Samples integer X from left up to, but not including, right, and accepts a Y
 				// strictly between top and bottom.

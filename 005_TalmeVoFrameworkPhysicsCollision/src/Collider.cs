@@ -215,9 +215,9 @@ namespace TalmeVo.Framework.Physics.Collision
             Matrix transform = Transform.GetMatrix() * Parent.Transform.GetMatrix();
 
             // Maps a fixed 20 unit cube centred on the local origin, from -10 to 10 on each axis,
-            // through the combined transform. With a rotation, the two transformed corners need
-            // not be the min and max.
-            return new BoundingBox(Vector3.Transform(new Vector3(-10), transform), Vector3.Transform(new Vector3(10), transform));
+            // through the combined transform, and bounds all eight of its corners, so a rotation
+            // or a negative scale still gives the whole box.
+            return BoundingBox.CreateFromPoints(new BoundingBox(new Vector3(-10), new Vector3(10)).GetCorners().Select(corner => Vector3.Transform(corner, transform)));
         }
         /// <summary>
         /// Registers with the CollisionManager so the collider takes part in overlap tests.

@@ -336,8 +336,9 @@ namespace TalmeVo.Framework.Physics.Collision
 			lock (_instance._colliderList)
 			{
 				// The lookup uses the parent's current scene and tag, so a collider is only found
-				// if neither has changed since it was added. Colliders still in _tempColliderTree
-				// are not removed here.
+				// if neither has changed since it was added. One still waiting in _tempColliderTree
+				// for a scene is taken from there.
+				_instance._tempColliderTree.Remove(collider);
 				int scene = collider.Parent.Scene;
 				int tag = (int)collider.Tag;
 				if (_instance._colliderList.ContainsKey(scene))
@@ -447,7 +448,12 @@ namespace TalmeVo.Framework.Physics.Collision
 			{
 				// Picks the nearest hit along the ray among colliders of the given tag that are
 				// inside the camera frustum.
-				Collider[] visibleColliders = GetVisibleColliders(camera, tag);
+				// The lists are read under the same lock that guards their changes.
+				Collider[] visibleColliders;
+				lock (_instance._colliderList)
+				{
+					visibleColliders = GetVisibleColliders(camera, tag);
+				}
 				Ray pickRay = GetPickRay(position.X, position.Y, camera);
 
 				float distance;

@@ -232,7 +232,9 @@ namespace TalmeVo.Framework.Physics.Collision
                             {
                                 if (subSpheres[count].Intersects(otherSubSpheres[otherCount]))
                                 {
-                                    newColliding.Add(_subNames[count]);
+                                    // A sub sphere touching several of the other's is named once.
+                                    if (!newColliding.Contains(_subNames[count]))
+                                        newColliding.Add(_subNames[count]);
                                     // Names are added to the other collider without duplicate
                                     // checks. If both sides test each other in the same frame, its
                                     // list can hold the same name twice.
@@ -296,10 +298,10 @@ namespace TalmeVo.Framework.Physics.Collision
 
             copy._collision = _collision;
             copy._mainSphere = _mainSphere;
-            // The name list and sphere dictionary are shared, not copied. Adding a sub collider to
-            // either collider changes both, while each keeps its own main sphere.
-            copy._subNames = _subNames;
-            copy._subSpheres = _subSpheres;
+            // The name list and sphere dictionary are copied, so adding a sub collider to either
+            // collider changes only that one, along with its own main sphere.
+            copy._subNames = new List<string>(_subNames);
+            copy._subSpheres = new Dictionary<string, BoundingSphere>(_subSpheres);
 
             return copy;
         }

@@ -32,10 +32,10 @@ namespace TalmeVo.Framework.Physics.Collision
 					Matrix parentMatrix = Matrix.CreateTranslation(-Parent.Transform.Centre) * Matrix.CreateScale(Parent.Transform.Scale) * Matrix.CreateTranslation(Parent.Transform.Position);
 					Matrix finalMatrix = childMatrix * parentMatrix;
 					// Only the Min and Max corners are transformed; no rotation matrix is part of
-					// the chain.
+					// the chain. A negative scale swaps them on its axis, so each axis is sorted.
 					Vector3 max = Vector3.Transform(_bounds.Max, finalMatrix);
 					Vector3 min = Vector3.Transform(_bounds.Min, finalMatrix);
-					_transformedBounds = new BoundingBox(min, max);
+					_transformedBounds = new BoundingBox(Vector3.Min(min, max), Vector3.Max(min, max));
 				}
 				return _transformedBounds;
 			} }

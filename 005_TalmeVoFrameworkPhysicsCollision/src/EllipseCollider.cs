@@ -120,21 +120,21 @@ namespace TalmeVo.Framework.Physics.Collision
                         return true;
                     }
 
-                    // Top and left keep the largest values and bottom and right keep the smallest,
-                    // which makes the width and height below zero or less.
-                    if (top < line.Top)
+                    // Top and left keep the smallest values and bottom and right the largest, so
+                    // the box bounds the whole outline.
+                    if (top > line.Top)
                     {
                         top = line.Top;
                     }
-                    if (bottom > line.Bottom)
+                    if (bottom < line.Bottom)
                     {
                         bottom = line.Bottom;
                     }
-                    if (left < line.Left)
+                    if (left > line.Left)
                     {
                         left = line.Left;
                     }
-                    if (right > line.Right)
+                    if (right < line.Right)
                     {
                         right = line.Right;
                     }
@@ -142,7 +142,7 @@ namespace TalmeVo.Framework.Physics.Collision
 
                 // The ellipse is tested against this box to catch a shape that holds the other
                 // without any line crossing it.
-                BoundingRectangle boundingRectangle = new BoundingRectangle(right, bottom, left - right, top - bottom);
+                BoundingRectangle boundingRectangle = new BoundingRectangle(left, top, right - left, bottom - top);
 
                 return ellipse.Intersects(boundingRectangle);
             }

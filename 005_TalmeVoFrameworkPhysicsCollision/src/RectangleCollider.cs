@@ -119,21 +119,21 @@ namespace TalmeVo.Framework.Physics.Collision
                         return true;
                     }
 
-                    // Top and left keep the largest values and bottom and right keep the smallest,
-                    // so left minus right and top minus bottom are zero or less.
-                    if (top < line.Top)
+                    // Top and left keep the smallest values and bottom and right the largest, so
+                    // the box bounds the whole outline.
+                    if (top > line.Top)
                     {
                         top = line.Top;
                     }
-                    if (bottom > line.Bottom)
+                    if (bottom < line.Bottom)
                     {
                         bottom = line.Bottom;
                     }
-                    if (left < line.Left)
+                    if (left > line.Left)
                     {
                         left = line.Left;
                     }
-                    if (right > line.Right)
+                    if (right < line.Right)
                     {
                         right = line.Right;
                     }
@@ -141,7 +141,7 @@ namespace TalmeVo.Framework.Physics.Collision
 
                 // This rectangle covers the case where one shape lies wholly inside the other and
                 // no line crosses.
-                BoundingRectangle boundingRectangle = new BoundingRectangle(right, bottom, left - right, top - bottom);
+                BoundingRectangle boundingRectangle = new BoundingRectangle(left, top, right - left, bottom - top);
 
                 return boundingRectangle.Intersects(rectangle);
             }

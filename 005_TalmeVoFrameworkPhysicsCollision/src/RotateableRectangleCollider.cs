@@ -148,29 +148,29 @@ namespace TalmeVo.Framework.Physics.Collision
 						return true;
 					}
 
-					if (boundingTop < bounds[i].Top)
+					if (boundingTop > bounds[i].Top)
 					{
 						boundingTop = bounds[i].Top;
 					}
 
-					if (boundingBottom > bounds[i].Bottom)
+					if (boundingBottom < bounds[i].Bottom)
 					{
 						boundingBottom = bounds[i].Bottom;
 					}
 
-					if (boundingLeft < bounds[i].Left)
+					if (boundingLeft > bounds[i].Left)
 					{
 						boundingLeft = bounds[i].Left;
 					}
 
-					if (boundingRight > bounds[i].Right)
+					if (boundingRight < bounds[i].Right)
 					{
 						boundingRight = bounds[i].Right;
 					}
 				}
 
 				BoundingRectangle bounding;
-				bounding = new BoundingRectangle(boundingRight, boundingBottom, boundingLeft - boundingRight, boundingTop - boundingBottom);
+				bounding = new BoundingRectangle(boundingLeft, boundingTop, boundingRight - boundingLeft, boundingBottom - boundingTop);
 
 				return bounding.Intersects(otherBounds);
 			}
@@ -200,29 +200,29 @@ namespace TalmeVo.Framework.Physics.Collision
 						return true;
 					}
 
-					if (boundingTop < bounds[i].Top)
+					if (boundingTop > bounds[i].Top)
 					{
 						boundingTop = bounds[i].Top;
 					}
 
-					if (boundingBottom > bounds[i].Bottom)
+					if (boundingBottom < bounds[i].Bottom)
 					{
 						boundingBottom = bounds[i].Bottom;
 					}
 
-					if (boundingLeft < bounds[i].Left)
+					if (boundingLeft > bounds[i].Left)
 					{
 						boundingLeft = bounds[i].Left;
 					}
 
-					if (boundingRight > bounds[i].Right)
+					if (boundingRight < bounds[i].Right)
 					{
 						boundingRight = bounds[i].Right;
 					}
 				}
 
 				BoundingRectangle bounding;
-				bounding = new BoundingRectangle(boundingRight, boundingBottom, boundingLeft - boundingRight, boundingTop - boundingBottom);
+				bounding = new BoundingRectangle(boundingLeft, boundingTop, boundingRight - boundingLeft, boundingBottom - boundingTop);
 
 				return otherBounds.Intersects(bounding);
 			}
@@ -273,43 +273,43 @@ namespace TalmeVo.Framework.Physics.Collision
 							return true;
 						}
 
-						if (boundingBTop < boundsB[j].Top)
+						if (boundingBTop > boundsB[j].Top)
 						{
 							boundingBTop = boundsB[j].Top;
 						}
 
-						if (boundingBBottom > boundsB[j].Bottom)
+						if (boundingBBottom < boundsB[j].Bottom)
 						{
 							boundingBBottom = boundsB[j].Bottom;
 						}
 
-						if (boundingBLeft < boundsB[j].Left)
+						if (boundingBLeft > boundsB[j].Left)
 						{
 							boundingBLeft = boundsB[j].Left;
 						}
 
-						if (boundingBRight > boundsB[j].Right)
+						if (boundingBRight < boundsB[j].Right)
 						{
 							boundingBRight = boundsB[j].Right;
 						}
 					}
 
-					if (boundingATop < boundsA[i].Top)
+					if (boundingATop > boundsA[i].Top)
 					{
 						boundingATop = boundsA[i].Top;
 					}
 
-					if (boundingABottom > boundsA[i].Bottom)
+					if (boundingABottom < boundsA[i].Bottom)
 					{
 						boundingABottom = boundsA[i].Bottom;
 					}
 
-					if (boundingALeft < boundsA[i].Left)
+					if (boundingALeft > boundsA[i].Left)
 					{
 						boundingALeft = boundsA[i].Left;
 					}
 
-					if (boundingARight > boundsA[i].Right)
+					if (boundingARight < boundsA[i].Right)
 					{
 						boundingARight = boundsA[i].Right;
 					}
@@ -317,8 +317,8 @@ namespace TalmeVo.Framework.Physics.Collision
 
 				BoundingRectangle boundingA;
 				BoundingRectangle boundingB;
-				boundingA = new BoundingRectangle(boundingARight, boundingABottom, boundingALeft - boundingARight, boundingATop - boundingABottom);
-				boundingB = new BoundingRectangle(boundingBRight, boundingBBottom, boundingBLeft - boundingBRight, boundingBTop - boundingBBottom);
+				boundingA = new BoundingRectangle(boundingALeft, boundingATop, boundingARight - boundingALeft, boundingABottom - boundingATop);
+				boundingB = new BoundingRectangle(boundingBLeft, boundingBTop, boundingBRight - boundingBLeft, boundingBBottom - boundingBTop);
 
 				return boundingA.Intersects(boundingB);
 			}

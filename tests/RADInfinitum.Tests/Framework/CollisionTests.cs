@@ -75,6 +75,66 @@ namespace RADInfinitum.Tests.Framework
         }
 
         [Fact]
+        public void TwoDimensionalBoundsFollowTheirTrueOutlines()
+        {
+            // A 10 by 4 ellipse reaches about 2.6 along its diagonal, not 3.8.
+            BoundingEllipse ellipse = new BoundingEllipse(0, 0, 10, 4);
+            Assert.False(ellipse.Contains(new Vector2(7.26f, 4.26f)));
+            Assert.False(ellipse.Intersects(new BoundingEllipse(4.6f, 4.6f, 10, 4)));
+
+            Assert.True(new BoundingLine(Vector2.Zero, new Vector2(0, 10)).Contains(new Vector2(0, 5)));
+            Assert.True(new BoundingLine(Vector2.Zero, new Vector2(10, 3)).Contains(new Vector2(7, 2.1f)));
+
+            BoundingEllipse circle = new BoundingEllipse(5, 0, 10, 10);
+            Assert.True(new BoundingLine(new Vector2(0, 5), new Vector2(20, 5)).Intersects(circle));
+            Assert.True(new BoundingLine(new Vector2(10, -5), new Vector2(10, 15)).Intersects(circle));
+        }
+
+        [Fact]
+        public void AShapeWhollyInsideATurnedRectangleMeetsIt()
+        {
+            _game.Run(() =>
+            {
+                // A 400 square turned 45 degrees about the origin into a diamond centred near (0, 283),
+                // holding shapes away from its centre.
+                Collider turned = new RotateableRectangleCollider();
+                Entity square = With(null, turned, IFFTag.General, Vector3.Zero, null);
+                square.Transform.Scale = new Vector3(4);
+                square.Transform.Rotation = new Vector3(0, 0, MathHelper.PiOver4);
+                Collider rectangle = new RectangleCollider();
+                Collider ellipse = new EllipseCollider();
+                With(null, rectangle, IFFTag.General, new Vector3(-50, 100, 0), null);
+                With(null, ellipse, IFFTag.General, new Vector3(-50, 100, 0), null);
+
+                Assert.True(rectangle.Intersects(turned, false));
+                Assert.True(turned.Intersects(rectangle, false));
+                Assert.True(ellipse.Intersects(turned, false));
+                Assert.True(turned.Intersects(ellipse, false));
+            });
+        }
+
+        [Fact]
+        public void AMirroredCubeAndACloneOfACompositeKeepTheirOwnShapes()
+        {
+            _game.Run(() =>
+            {
+                Collider cube = new CubeCollider();
+                Entity mirrored = With(null, cube, IFFTag.General, Vector3.Zero, null);
+                mirrored.Transform.Scale = new Vector3(-1, 1, 1);
+                Collider sphere = new SphereCollider();
+                With(null, sphere, IFFTag.General, Vector3.Zero, null);
+                Assert.True(cube.Intersects(sphere, false));
+
+                CompositeCollider composite = new CompositeCollider();
+                composite.AddSubCollider("Nose", new Vector3(0, 0, 30), 5);
+                With(null, composite, IFFTag.General, Vector3.Zero, null);
+                CompositeCollider copy = (CompositeCollider)composite.Clone();
+                copy.AddSubCollider("Tail", new Vector3(0, 0, -30), 5);
+                Assert.Single(composite.SubBounds);
+            });
+        }
+
+        [Fact]
         public void ALastingContactEntersOnceStaysAndExitsOnce()
         {
             List<string> log = new List<string>();
