@@ -9,6 +9,7 @@
 #region Using Statements
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -162,8 +163,8 @@ namespace TalmeVo.Framework.Graphics
 			SpriteAnimationRenderer renderer = new SpriteAnimationRenderer();
 			renderer.Name = Name;
 			renderer.Transform = Transform.Clone();
-			// The animation dictionary and the sprite batch are shared with the clone, so adding
-			// or removing animations affects both renderers.
+			// The animation dictionary is shared with the clone, so adding or removing animations
+			// affects both renderers. The clone gets a sprite batch of its own.
 			renderer._animationList = _animationList;
 			renderer._currentAnimation = _currentAnimation;
 			renderer._drawOrder = _drawOrder;
@@ -174,7 +175,7 @@ namespace TalmeVo.Framework.Graphics
 			// Render settings are copied so each clone can change its states, though the effect
 			// itself stays shared.
 			renderer._renderSettings = _renderSettings.Clone();
-			renderer._spriteBatch = _spriteBatch;
+			renderer._spriteBatch = _spriteBatch == null ? null : new SpriteBatch(_spriteBatch.GraphicsDevice);
 			renderer._time = _time;
 			renderer._updateOrder = _updateOrder;
 			renderer._visible = _visible;
@@ -186,6 +187,10 @@ namespace TalmeVo.Framework.Graphics
 		/// </summary>
 		public override void Dispose()
 		{
+			// A renderer that is added again loads a new batch.
+			if (_spriteBatch != null)
+				_spriteBatch.Dispose();
+			_loaded = false;
 		}
 
 		/// <summary>
@@ -221,8 +226,8 @@ namespace TalmeVo.Framework.Graphics
 			Matrix transformMatrix = Transform.GetMatrix() *
 				Parent.Transform.GetMatrix();
 			// The box is a fixed 20-unit cube around the origin, transformed, not the real sprite
-			// size.
-			return new BoundingBox(Vector3.Transform(new Vector3(-10), transformMatrix), Vector3.Transform(new Vector3(10), transformMatrix));
+			// size. All eight corners are bounded, so a rotation still gives a whole box.
+			return BoundingBox.CreateFromPoints(new BoundingBox(new Vector3(-10), new Vector3(10)).GetCorners().Select(corner => Vector3.Transform(corner, transformMatrix)));
 		}
 
 		/// <summary>
@@ -243,6 +248,7 @@ namespace TalmeVo.Framework.Graphics
 			_spriteBatch = new SpriteBatch(graphicsDevice);
 			foreach (SpriteAnimation animation in _animationList.Values)
 				animation.Load(contentManager, graphicsDevice);
+			_loaded = true;
 		}
 
 		/// <summary>

@@ -179,7 +179,11 @@ namespace RADInfinitum.Tests.Graphics
 
                 renderer.PlayAnimation("short");
 
+                Assert.True(renderer.Loaded);
                 Assert.True(_game.LitPixels(() => entity.Draw(Frame, null)) > 0);
+                renderer.Transform.Rotation = new Vector3(0, 0, MathHelper.Pi);
+                BoundingBox area = renderer.GetDrawableArea();
+                Assert.True(area.Min.X < area.Max.X && area.Min.Y < area.Max.Y, area.ToString());
             });
         }
 
