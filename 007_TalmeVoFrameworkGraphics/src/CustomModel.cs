@@ -99,7 +99,8 @@ namespace TalmeVo.Framework.Graphics
             // One slot per bone, so every ParentBone.Index a mesh uses has a transform.
             _modelTransform = new Matrix[_model.Bones.Count];
 
-            _model.CopyBoneTransformsTo(_modelTransform);
+            // Absolute transforms, so a mesh under a nested bone is placed through every parent.
+            _model.CopyAbsoluteBoneTransformsTo(_modelTransform);
 
             // Tags must be built before any effect swap, because GenerateTags reads the colour and
             // texture from the loaded BasicEffects.
@@ -167,8 +168,8 @@ namespace TalmeVo.Framework.Graphics
         }
 
         /// <summary>
-        /// Records each part's current effect in its tag so RestoreEffects can put it back. Every
-        /// part must carry a tag.
+        /// Records each part's current effect in its tag so RestoreEffects can put it back. Parts
+        /// with no tag are skipped.
         /// </summary>
         public void CacheEffects()
         {
@@ -176,7 +177,9 @@ namespace TalmeVo.Framework.Graphics
             {
                 for (int i = 0; i < _model.Meshes[j].MeshParts.Count; i++)
                 {
-                    ((MeshTag)_model.Meshes[j].MeshParts[i].Tag).CashedEffect = _model.Meshes[j].MeshParts[i].Effect;
+                    MeshTag tag = _model.Meshes[j].MeshParts[i].Tag as MeshTag;
+                    if (tag != null)
+                        tag.CashedEffect = _model.Meshes[j].MeshParts[i].Effect;
                 }
             }
         }
@@ -218,8 +221,8 @@ namespace TalmeVo.Framework.Graphics
         }
 
         /// <summary>
-        /// Puts back each part's recorded effect. Parts whose tag holds no effect are left as they
-        /// are.
+        /// Puts back each part's recorded effect. Parts with no tag, or whose tag holds no effect,
+        /// are left as they are.
         /// </summary>
         public void RestoreEffects()
         {
@@ -227,9 +230,10 @@ namespace TalmeVo.Framework.Graphics
             {
                 for (int i = 0; i < _model.Meshes[j].MeshParts.Count; i++)
                 {
-                    if (((MeshTag)_model.Meshes[j].MeshParts[i].Tag).CashedEffect != null)
+                    MeshTag tag = _model.Meshes[j].MeshParts[i].Tag as MeshTag;
+                    if (tag != null && tag.CashedEffect != null)
                     {
-                        _model.Meshes[j].MeshParts[i].Effect = ((MeshTag)_model.Meshes[j].MeshParts[i].Tag).CashedEffect;
+                        _model.Meshes[j].MeshParts[i].Effect = tag.CashedEffect;
                     }
                 }
             }

@@ -101,7 +101,7 @@ namespace TalmeVo.Framework.Graphics
             // Set BlendState
             _graphicsDevice.BlendState = BlendState.Opaque;
             _graphicsDevice.DepthStencilState = DepthStencilState.Default;
-            _graphicsDevice.RasterizerState = new RasterizerState { CullMode = CullMode.CullCounterClockwiseFace, FillMode = FillMode.Solid };
+            _graphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
 
             // If our vertex buffer is empty or not large enough, create a new one
             if (_vertexBuffer == null || _instanceTransforms.Count > _vertexBuffer.VertexCount)
@@ -183,7 +183,8 @@ namespace TalmeVo.Framework.Graphics
 
             // grab model transforms an reset bounding sphere
             _modelTransform = new Matrix[_model.Bones.Count];
-            _model.CopyBoneTransformsTo( _modelTransform );
+            // Absolute transforms, so a mesh under a nested bone is placed through every parent.
+            _model.CopyAbsoluteBoneTransformsTo( _modelTransform );
             // Merging starts from a zero-radius sphere at the origin, so the resulting bounds
             // always contain the origin.
             BoundingSphere mergedSphere = new BoundingSphere( Vector3.Zero, 0 );

@@ -1,3 +1,4 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -130,19 +131,16 @@ namespace TalmeVo.Framework.Graphics
                 // earlier drawing do not carry over to the model.
                 device.BlendState = BlendState.Opaque;
                 device.DepthStencilState = DepthStencilState.Default;
-                device.RasterizerState = new RasterizerState()
-                {
-                    CullMode = CullMode.CullCounterClockwiseFace,
-                    FillMode = FillMode.Solid,
-                };
+                device.RasterizerState = RasterizerState.CullCounterClockwise;
 
                 _model.Draw(matrix, camera.View, camera.Projection);
             }
         }
 
         /// <summary>
-        /// Only the two corners of the local box are transformed. With no model, this gives a
-        /// zero-size box at the world position.
+        /// All eight corners of the local box are transformed and bounded, so a rotation or a
+        /// negative scale still gives the whole box. With no model, this gives a zero-size box at
+        /// the world position.
         /// </summary>
         public BoundingBox GetDrawableArea()
         {
@@ -155,10 +153,7 @@ namespace TalmeVo.Framework.Graphics
 
             Matrix worldMatrix = Transform.GetMatrix() * Parent.Transform.GetMatrix();
 
-            Vector3 min = localBox.Min;
-            Vector3 max = localBox.Max;
-
-            return new BoundingBox(Vector3.Transform(min, worldMatrix), Vector3.Transform(max, worldMatrix));
+            return BoundingBox.CreateFromPoints(localBox.GetCorners().Select(corner => Vector3.Transform(corner, worldMatrix)));
         }
 
         public override void Initialise()

@@ -49,7 +49,8 @@ namespace TalmeVo.Framework.Graphics
             _model = contentManager.Load<Model>(_modelSource);
             _modelTransform = new Matrix[_model.Bones.Count];
 
-            _model.CopyBoneTransformsTo(_modelTransform);
+            // Absolute transforms, so a mesh under a nested bone is placed through every parent.
+            _model.CopyAbsoluteBoneTransformsTo(_modelTransform);
 
             GenerateBounds();
         }

@@ -39,10 +39,8 @@ namespace TalmeVo.Framework.Graphics.Primitives
             // radius.
             get
             {
-                // work out a matrix which transform from model space to world space
-                Matrix matrix = Matrix.CreateTranslation(-_centre) *
-                                   Matrix.CreateScale(_scale) *
-                                   Matrix.CreateTranslation(_position);
+                // work out a matrix which transform from model space to world space, as Draw does
+                Matrix matrix = TransformationMatrix();
 
                 // transform using the negative centre to put the bounds in model space
                 BoundingSphere boundsInWorldSpace = new BoundingSphere();

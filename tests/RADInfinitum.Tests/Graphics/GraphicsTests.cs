@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using RAD_Infinitum.Components;
 using TalmeVo.Framework;
@@ -225,6 +226,11 @@ namespace RADInfinitum.Tests.Graphics
                 Assert.Equal(0, behind);
                 Assert.True(ball > 1000);
                 Assert.Equal(10, sphere.Bounds.Radius);
+                // Turned half round, a cube centred off its origin draws, and is bounded, on the
+                // other side.
+                cube.Centre = new Vector3(5, 0, 0);
+                cube.Rotation = new Vector3(0, MathHelper.Pi, 0);
+                Assert.Equal(5, cube.Bounds.Center.X, 3);
             });
         }
 
@@ -253,6 +259,49 @@ namespace RADInfinitum.Tests.Graphics
 
                 Assert.True(_game.LitPixels(() => entity.Draw(Frame, camera)) > 1000);
                 Assert.NotEmpty(material.Effects);
+                // Each draw sets the same shared rasterizer state, not a new one.
+                RasterizerState state = Device.RasterizerState;
+                _game.LitPixels(() => entity.Draw(Frame, camera));
+                Assert.Same(state, Device.RasterizerState);
+                // Turned half round, the drawable area is still a whole box.
+                entity.Transform.Rotation = new Vector3(0, MathHelper.Pi, 0);
+                BoundingBox area = renderer.GetDrawableArea();
+                Assert.True(area.Min.Z < area.Max.Z, area.ToString());
+            });
+        }
+
+        private class OneModel : ContentManager
+        {
+            private readonly Model _model;
+            public OneModel(Model model) : base(new GameServiceContainer()) { _model = model; }
+            public override T Load<T>(string assetName) { return (T)(object)_model; }
+        }
+
+        [Fact]
+        public void ModelsAreBoundedThroughNestedBonesAndKeepEffectsTheyCannotRecord()
+        {
+            _game.Run(() =>
+            {
+                // Copies of the models of their own, so the game's are left alone.
+                ContentManager content = new ContentManager(_game.Game.Services, SceneManager.ContentManager.RootDirectory);
+                ModelBone root = content.Load<Model>(@"Models\Mine").Root;
+                ModelBone arm = content.Load<Model>(@"Models\Torpedo").Root;
+                root.Transform = Matrix.CreateTranslation(0, 0, 10);
+                arm.Transform = Matrix.CreateTranslation(5, 0, 0);
+                arm.Parent = root;
+                arm.Index = 1;
+                ModelMesh mesh = new ModelMesh(Device, new List<ModelMeshPart>()) { ParentBone = arm, BoundingSphere = new BoundingSphere(Vector3.Zero, 1) };
+                SimpleModel nested = new SimpleModel("Nested");
+                nested.Load(new OneModel(new Model(Device, new List<ModelBone> { root, arm }, new List<ModelMesh> { mesh })), Device);
+                Assert.Equal(ContainmentType.Contains, nested.Bounds.Contains(new Vector3(5, 0, 10)));
+
+                // A part loaded with an effect of its own carries no tag to restore from.
+                Effect own = SceneManager.ContentManager.Load<Effect>(@"Effects\AmbiantLighting");
+                content.Load<Model>(@"Models\Asteroid").Meshes[0].MeshParts[0].Effect = own;
+                CustomModel custom = new CustomModel(@"Models\Asteroid");
+                custom.Load(content, Device);
+                custom.RestoreEffects();
+                Assert.Same(own, custom.Model.Meshes[0].MeshParts[0].Effect);
             });
         }
 
