@@ -90,8 +90,7 @@ namespace TalmeVo.Framework.ScreenManagement
             this.DrawOrder = 10;
 
             // When the graphics device is not ready at construction time, none of these resources
-            // are created. LoadContent later fills in only the sprite batch and the blank texture,
-            // so the sprite dictionaries stay null, and DrawButton/DrawKey would then throw.
+            // are created here, and LoadContent makes them instead.
             if (game.GraphicsDevice != null)
             {
                 _spriteBatch   = new SpriteBatch(game.GraphicsDevice);
@@ -139,6 +138,25 @@ namespace TalmeVo.Framework.ScreenManagement
             if (_blankTexture == null)
                 _blankTexture = new RectanglePrimitive(base.Game.GraphicsDevice, 5, 5);
 
+            if (_spriteFont == null)
+                _spriteFont = ResourceHandler.Load<SpriteFont>(base.Game.Services, "defaultfont");
+
+            if (_gamePadSprites == null)
+            {
+                _gamePadSpriteSheet = ResourceHandler.Load<Texture2D>(base.Game.Services, "xboxbuttons");
+                _gamePadSprites = new Dictionary<string, Rectangle>();
+                if (_gamePadSpriteSheet != null)
+                    CreateGamePadSprites();
+            }
+
+            if (_keyboardSprites == null)
+            {
+                _keyboardSpriteSheet = ResourceHandler.Load<Texture2D>(base.Game.Services, "pc_keys");
+                _keyboardSprites = new Dictionary<string, Rectangle>();
+                if (_keyboardSpriteSheet != null)
+                    CreateKeyboardSprites();
+            }
+
             base.LoadContent();
         }
 
@@ -153,8 +171,10 @@ namespace TalmeVo.Framework.ScreenManagement
 
             _screenList.Clear();
 
+            // Cleared as well, so a later LoadContent makes a new one.
             if (_blankTexture != null)
                 _blankTexture.Dispose();
+            _blankTexture = null;
 
             base.UnloadContent();
         }
