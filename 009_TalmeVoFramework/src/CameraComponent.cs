@@ -112,9 +112,10 @@ namespace TalmeVo.Framework
 
             CopyHelper(camera);
 
-            // The clone shares the same BoundingFrustum object, so a frustum update on either
-            // camera changes both.
-            camera._boundingFrustum = _boundingFrustum;
+            // The clone gets a frustum and rotation locks of its own, so updating either camera
+            // leaves the other's culling and turning alone.
+            camera._boundingFrustum = new BoundingFrustum(_boundingFrustum.Matrix);
+            camera._lockRotation = (bool[])_lockRotation.Clone();
             camera._enabled = _enabled;
             camera._farPlaneDistance = _farPlaneDistance;
             camera._fieldOfView = _fieldOfView;

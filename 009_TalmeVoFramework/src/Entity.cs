@@ -593,11 +593,11 @@ namespace TalmeVo.Framework
 		/// </summary>
 		internal BoundingBox GetDrawableArea()
 		{
-			// The result starts from a default box and grows by merging each visible drawable
-			// component's area.
-			BoundingBox drawableArea = new BoundingBox();
+			// The result starts from the first visible drawable component's area, or a default box
+			// when there is none, and grows by merging each other one's.
+			BoundingBox drawableArea = _drawableComponents.Count > 0 ? _drawableComponents[0].GetDrawableArea() : new BoundingBox();
 			
-			for (int i = 0; i < _drawableComponents.Count; i++)
+			for (int i = 1; i < _drawableComponents.Count; i++)
 				drawableArea = BoundingBox.CreateMerged(drawableArea, _drawableComponents[i].GetDrawableArea());
 			
 			return drawableArea;
@@ -691,11 +691,12 @@ namespace TalmeVo.Framework
 				EntityComponent foundComponent = sender as EntityComponent;
 				
 				// Moves the entry to the new key, so lookups by the old name stop finding the
-				// component.
-				if (parentEntity._componentList.ContainsKey((string)e.OldValue))
+				// component. The new key is added first, so a name already in use throws before
+				// the old entry goes, and the component stays listed. An equal name keeps its key.
+				if ((string)e.OldValue != (string)e.NewValue && parentEntity._componentList.ContainsKey((string)e.OldValue))
 				{
-					parentEntity._componentList.Remove((string)e.OldValue);
 					parentEntity._componentList.Add((string)e.NewValue, foundComponent);
+					parentEntity._componentList.Remove((string)e.OldValue);
 				}
 			}
 			else if (e.PropertyName == "UpdateOrder")

@@ -89,8 +89,11 @@ namespace TalmeVo.Framework
             // once they reach the same leaf.
             var items = _rootNode.GetItems();
 
-            // The new root is not split and depth is not clamped here, unlike in the constructor.
+            // The depth is clamped and the new root split, as in the constructor.
+            if (depth < 2) { depth = 2; }
+
             _rootNode = new OctreeNode<T>(null, minimum, maximum, depth, autoSplit);
+            _rootNode.Split();
 
             for (var i = 0; i < items.Length; i++)
             {

@@ -237,13 +237,13 @@ namespace TalmeVo.Framework
                 _childNodes.Add(new OctreeNode<T>(this, min, min + halfPoint, _depth, _autoSplit));
             }
 
-            // Items are re-added with the raw GetDrawableArea bounds, without sorting min and max
-            // the way Octree.Add does.
+            // Items are re-added with their GetDrawableArea bounds sorted into min and max, the
+            // way Octree.Add does.
             foreach (var item in _items)
             {
                 var area = item.GetDrawableArea();
 
-                Add(item, area.Min, area.Max);
+                Add(item, Vector3.Min(area.Min, area.Max), Vector3.Max(area.Min, area.Max));
             }
 
             _items.Clear();

@@ -267,13 +267,13 @@ namespace TalmeVo.Framework
 			_entityList.Clear();
 			_loaded = false;
 			_namedEntityList.Clear();
-			_nextIdentifier = -1;
+			_nextIdentifier = 0;
 			_updateableSort.Clear();
 			
-			// Clear disposes the skybox, but the reference stays set and Draw still calls it while
-			// it is set.
+			// Clear disposes the skybox and lets it go, so Draw no longer calls it.
 			if (_skybox != null)
 				_skybox.Dispose();
+			_skybox = null;
 		}
 		
 		

@@ -62,6 +62,23 @@ namespace RADInfinitum.Tests.Framework
             Assert.True(entity.Remove("new"));
             Assert.Contains("disposed", box.Log);
             Assert.Null(box.Parent);
+
+            // A rename to a name in use is refused, and the component stays listed.
+            Box first = new Box { Name = "first" };
+            Box second = new Box { Name = "second" };
+            entity.Add(first);
+            entity.Add(second);
+            Assert.ThrowsAny<System.ArgumentException>(() => second.Name = "first");
+            Assert.Same(second, entity["second"]);
+        }
+
+        [Fact]
+        public void AnEntitysDrawableAreaIsWhereItsComponentsAre()
+        {
+            Entity entity = new Entity();
+            entity.Add(new Box { Name = "far", Area = new BoundingBox(new Vector3(10), new Vector3(11)) });
+
+            Assert.Equal(new BoundingBox(new Vector3(10), new Vector3(11)), entity.GetDrawableArea());
         }
 
         [Fact]
@@ -112,6 +129,12 @@ namespace RADInfinitum.Tests.Framework
             scene.RemoveEntities("Drone");
             Assert.Empty(scene.GetNamedEntity("Drone"));
             Assert.Equal(1, scene.EntityCount);
+
+            // A cleared scene numbers its entities from zero again.
+            scene.Clear();
+            Entity d = new Entity();
+            scene.AddEntity(d);
+            Assert.Equal(0, d.Identifier);
         }
 
         [Fact]
@@ -129,6 +152,17 @@ namespace RADInfinitum.Tests.Framework
             octree.Add(box);
             octree.Add(new Box { Area = new BoundingBox(new Vector3(61), new Vector3(69)) });
             Assert.Contains(box, octree[7].GetItems().SelectMany(items => items));
+        }
+
+        [Fact]
+        public void AnOctreeLeafThatSplitsKeepsAnItemWhoseAreaIsGivenMaximumFirst()
+        {
+            Octree<Box> octree = new Octree<Box>(Vector3.Zero, new Vector3(100), 3, 1);
+            Box turned = new Box { Area = new BoundingBox(new Vector3(80), new Vector3(70)) };
+            octree.Add(turned);
+            octree.Add(new Box { Area = new BoundingBox(new Vector3(61), new Vector3(69)) });
+
+            Assert.Contains(turned, octree.GetItems().SelectMany(items => items));
         }
     }
 }

@@ -336,6 +336,27 @@ namespace RADInfinitum.Tests.Graphics
         }
 
         [Fact]
+        public void ACloneOfACameraTurnsAndCullsOnItsOwn()
+        {
+            _game.InScene(scene =>
+            {
+                CameraComponent camera = Camera(scene);
+                camera.LockRotation = new[] { true, true, true };
+                CameraComponent copy = (CameraComponent)camera.Clone();
+                Entity turned = new Entity();
+                turned.Transform.Rotation = new Vector3(0, 1, 0);
+                turned.Add(copy);
+                scene.AddEntity(turned);
+                copy.Update(Frame);
+                Assert.Equal(camera.View, copy.View);
+
+                camera.Parent.Transform.Position = new Vector3(0, 0, 50);
+                camera.Update(Frame);
+                Assert.Equal(copy.View * copy.Projection, copy.BoundingFrustum.Matrix);
+            });
+        }
+
+        [Fact]
         public void TheSkyFillsTheViewBehindEverythingAndIsDisposedHarmlessly()
         {
             _game.InScene(scene =>
