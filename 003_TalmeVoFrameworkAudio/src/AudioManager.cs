@@ -227,6 +227,7 @@ namespace TalmeVo.Framework.Audio {
 			for( int i = 0; i < arrayInstances.Length; i++ ) {
 				if( arrayInstances[i].State == SoundState.Stopped ) {
 					_tempInstances.Remove( arrayInstances[i] );
+					arrayInstances[i].Dispose();
 				}
 			}
 
@@ -286,9 +287,9 @@ namespace TalmeVo.Framework.Audio {
 				_instance._soundEffectList.Clear();
 			}
 
-			// Clearing forgets the numbered instances without stopping them. ClearInstances stops
-			// them first.
-			_soundInstances.Clear();
+			// The numbered instances are stopped and released before they are forgotten, so none
+			// keeps playing out of reach.
+			ClearInstances();
 			_nextIdentifier = -1;
 
 			return;
@@ -300,6 +301,7 @@ namespace TalmeVo.Framework.Audio {
 				if( soundInstance.State != SoundState.Stopped ) {
 					soundInstance.Stop();
 				}
+				soundInstance.Dispose();
 			}
 
 			_soundInstances.Clear();
