@@ -217,7 +217,7 @@ namespace TalmeVo.Framework.Physics.Collision
             // Maps a fixed 20 unit cube centred on the local origin, from -10 to 10 on each axis,
             // through the combined transform, and bounds all eight of its corners, so a rotation
             // or a negative scale still gives the whole box.
-            return BoundingBox.CreateFromPoints(new BoundingBox(new Vector3(-10), new Vector3(10)).GetCorners().Select(corner => Vector3.Transform(corner, transform)));
+            return new BoundingBox(new Vector3(-10), new Vector3(10)).Transform(transform);
         }
         /// <summary>
         /// Registers with the CollisionManager so the collider takes part in overlap tests.

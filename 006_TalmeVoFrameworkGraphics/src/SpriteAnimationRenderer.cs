@@ -9,7 +9,6 @@
 #region Using Statements
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -227,7 +226,7 @@ namespace TalmeVo.Framework.Graphics
 				Parent.Transform.GetMatrix();
 			// The box is a fixed 20-unit cube around the origin, transformed, not the real sprite
 			// size. All eight corners are bounded, so a rotation still gives a whole box.
-			return BoundingBox.CreateFromPoints(new BoundingBox(new Vector3(-10), new Vector3(10)).GetCorners().Select(corner => Vector3.Transform(corner, transformMatrix)));
+			return new BoundingBox(new Vector3(-10), new Vector3(10)).Transform(transformMatrix);
 		}
 
 		/// <summary>

@@ -1,4 +1,3 @@
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -153,7 +152,7 @@ namespace TalmeVo.Framework.Graphics
 
             Matrix worldMatrix = Transform.GetMatrix() * Parent.Transform.GetMatrix();
 
-            return BoundingBox.CreateFromPoints(localBox.GetCorners().Select(corner => Vector3.Transform(corner, worldMatrix)));
+            return localBox.Transform(worldMatrix);
         }
 
         public override void Initialise()

@@ -89,26 +89,10 @@ namespace TalmeVo.Framework.ScreenManagement
             // Draw order 10 puts screen drawing after components with a lower DrawOrder.
             this.DrawOrder = 10;
 
-            // When the graphics device is not ready at construction time, none of these resources
-            // are created here, and LoadContent makes them instead.
+            // The resources are made now when the graphics device is ready; otherwise LoadContent
+            // makes them once it is.
             if (game.GraphicsDevice != null)
-            {
-                _spriteBatch   = new SpriteBatch(game.GraphicsDevice);
-                _blankTexture  = new RectanglePrimitive(game.GraphicsDevice, 5, 5);
-                _gamePadSpriteSheet = ResourceHandler.Load<Texture2D>(game.Services, "xboxbuttons");
-                _keyboardSpriteSheet = ResourceHandler.Load<Texture2D>(game.Services, "pc_keys");
-                _spriteFont = ResourceHandler.Load<SpriteFont>(game.Services, "defaultfont");
-                _gamePadSprites = new Dictionary<string, Rectangle>();
-                _keyboardSprites = new Dictionary<string, Rectangle>();
-
-                // Either sprite sheet may fail to load. In that case its dictionary is left empty,
-                // and DrawButton/DrawKey draw nothing for any name.
-                if (_gamePadSpriteSheet != null)
-                    CreateGamePadSprites();
-
-                if (_keyboardSpriteSheet != null)
-                    CreateKeyboardSprites();
-            }
+                LoadContent();
         }
 
         public override void Draw(GameTime gameTime)
@@ -141,6 +125,8 @@ namespace TalmeVo.Framework.ScreenManagement
             if (_spriteFont == null)
                 _spriteFont = ResourceHandler.Load<SpriteFont>(base.Game.Services, "defaultfont");
 
+            // Either sprite sheet may fail to load. In that case its dictionary is left empty, and
+            // DrawButton/DrawKey draw nothing for any name.
             if (_gamePadSprites == null)
             {
                 _gamePadSpriteSheet = ResourceHandler.Load<Texture2D>(base.Game.Services, "xboxbuttons");

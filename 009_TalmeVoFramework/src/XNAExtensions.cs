@@ -166,6 +166,18 @@ namespace TalmeVo.Framework
         }
 
         /// <summary>
+        /// Returns the box that bounds all eight corners of the box once transformed, so a
+        /// rotation or a negative scale still gives a whole box.
+        /// </summary>
+        public static BoundingBox Transform(this BoundingBox box, Matrix matrix)
+        {
+            Vector3[] corners = box.GetCorners();
+            for (int i = 0; i < corners.Length; i++)
+                corners[i] = Vector3.Transform(corners[i], matrix);
+            return BoundingBox.CreateFromPoints(corners);
+        }
+
+        /// <summary>
         /// Returns the bottom half of the viewport area.
         /// </summary>
         public static Viewport BottomHalf(this Viewport viewport)
