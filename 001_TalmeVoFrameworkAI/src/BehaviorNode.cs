@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 namespace TalmeVo.Framework.AI
 {
     /// <summary>
-    /// Node for making a behavioural decisioon
+    /// Node for making a behavioural decision
     /// </summary>
     public class BehaviorNode : IDecisionTreeNode<Entity>
     {

@@ -20,14 +20,14 @@ namespace TalmeVo.Framework.AI
         }
         public override IDecisionTreeNode<T> Clone()
         {
-            IDecisionTreeNode<T>[] childBase = new IDecisionTreeNode<T>[_childNodes.Length];
-            for (int i = 0; i < childBase.Length; i++)
+            IDecisionTreeNode<T>[] children = new IDecisionTreeNode<T>[_childNodes.Length];
+            for (int i = 0; i < children.Length; i++)
             {
                 // Each child is cloned recursively, so the copy shares no decision nodes with this
                 // one.
-                childBase[i] = _childNodes[i].Clone();
+                children[i] = _childNodes[i].Clone();
             }
-            return new RandomMultiDecision<T>(childBase);
+            return new RandomMultiDecision<T>(children);
         }
         protected override IDecisionTreeNode<T> GetBranch(T owner)
         {

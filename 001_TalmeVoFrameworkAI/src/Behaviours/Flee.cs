@@ -79,7 +79,7 @@ namespace TalmeVo.Framework.AI.Behaviours
                 }
                 // Offsets are summed without weighting, so a far target pulls as much as its
                 // distance. For example, targets at (1,0,0) and (-3,0,0) seen from the origin sum
-                // to (2,0,0), and the owner moves toward -x.
+                // to (2,0,0), and the owner moves toward +x.
                 target += position - _targets[i].Transform.Position;
             }
             // If the offsets cancel out, or only the owner is listed, the owner does not move.

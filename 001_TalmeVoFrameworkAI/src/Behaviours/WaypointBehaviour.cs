@@ -92,11 +92,11 @@ namespace TalmeVo.Framework.AI.Behaviours
                 Vector3 position = owner.Transform.Position;
                 Vector3 rotation = owner.Transform.Rotation;
 
-              // Exact float equality is rarely true. Arrival usually happens through the overshoot
-              // check further down.
-              if (position == destination)
+                // Exact float equality is rarely true. Arrival usually happens through the overshoot
+                // check further down.
+                if (position == destination)
                 {
-                    destination = _waypoints.Dequeue();
+                    _waypoints.Dequeue();
                 }
                 else
                 {
@@ -123,17 +123,17 @@ namespace TalmeVo.Framework.AI.Behaviours
                     // While the owner can turn, it moves along its current facing, so the route
                     // curves as it rotates. When rotation is locked or the turn speed is 0, it
                     // moves straight at the waypoint.
-                    Vector3 sig = (_lockRotation || _spinSpeed == 0.0f) ? direction : forward;
-                    sig *= _speed;
+                    Vector3 step = (_lockRotation || _spinSpeed == 0.0f) ? direction : forward;
+                    step *= _speed;
 
-                    position += sig;
+                    position += step;
 
                     // If the step is longer than the remaining distance, the point counts as
                     // reached and is dropped. The owner still moves the full step and can end past
                     // it.
-                    if(sig.Length() > rootDirection.Length())
+                    if(step.Length() > rootDirection.Length())
                     {
-                         destination = _waypoints.Dequeue();
+                         _waypoints.Dequeue();
                     }
                     // A dot product slightly above 1 makes Acos return NaN, so that turn is
                     // skipped to keep the rotation valid.
