@@ -125,8 +125,8 @@ namespace TalmeVo.Framework.Input
                     bool mergeInput = buffer.Count > 0 &&
                         inputDifference < _mergeInputTime;
 
-                    // Direction.FromInput comes from elsewhere. The value is added only when it
-                    // differs from the previous frame, so a held direction is buffered once.
+                    // The direction is added only when it differs from the previous frame, so a
+                    // held direction is buffered once.
                     Buttons dpadButtons = Direction.FromInput(
                         _currentGamePadState[i]);
                     Buttons previousDpadButtons = Direction.FromInput(
@@ -385,7 +385,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the key is held down, false otherwise.</returns>
         public static bool IsDown(Keys key, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsDown(key, null, out playerIndex);
         }
 
@@ -397,7 +396,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the button is held down, false otherwise.</returns>
         public static bool IsDown(Buttons button, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsDown(button, null, out playerIndex);
         }
 
@@ -409,7 +407,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the key is held up, false otherwise.</returns>
         public static bool IsUp(Keys key, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsUp(key, null, out playerIndex);
         }
 
@@ -421,7 +418,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the button is held up, false otherwise.</returns>
         public static bool IsUp(Buttons button, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsUp(button, null, out playerIndex);
         }
 
@@ -433,7 +429,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the key was just pressed, false otherwise.</returns>
         public static bool IsPressed(Keys key, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsPressed(key, null, out playerIndex);
         }
 
@@ -445,7 +440,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the button was just pressed, false otherwise.</returns>
         public static bool IsPressed(Buttons button, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsPressed(button, null, out playerIndex);
         }
 
@@ -457,7 +451,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the key was just released, false otherwise.</returns>
         public static bool IsReleased(Keys key, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsReleased(key, null, out playerIndex);
         }
 
@@ -469,7 +462,6 @@ namespace TalmeVo.Framework.Input
         /// <returns>True when the button was just released, false otherwise.</returns>
         public static bool IsReleased(Buttons button, out PlayerIndex playerIndex)
         {
-            playerIndex = PlayerIndex.One;
             return IsReleased(button, null, out playerIndex);
         }
 
