@@ -183,11 +183,10 @@ namespace TalmeVo.Framework.Audio {
 		private AudioManager(Game game)
 			: base( game ) {
 
-			// Add this GameComponent to the parent Game's components, to allow updating.
+			// Add this GameComponent to the parent Game's components, so the game calls Update
+			// each frame, which is what prunes stopped unmanaged instances.
 			game.Components.Add( this );
 
-			// Adding itself to Components makes the game call Update each frame, which is what
-			// prunes stopped unmanaged instances.
 			_soundEffectList = new Dictionary<string, SoundEffect>();
 
 			return;
