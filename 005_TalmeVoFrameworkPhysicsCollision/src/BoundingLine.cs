@@ -155,9 +155,9 @@ namespace TalmeVo.Framework.Physics.Collision
 		/// <returns></returns>
 		public Vector2 Intersects(BoundingLine other)
 		{
-			Vector2 temp;
-			this.Intersects(other, out temp);
-			return temp;
+			Vector2 intersectionPoint;
+			this.Intersects(other, out intersectionPoint);
+			return intersectionPoint;
 		}
 
 		/// <summary>
@@ -236,8 +236,8 @@ namespace TalmeVo.Framework.Physics.Collision
 					// Checks for a point on a line that is within the Max / Min area.
 					for (int i = left; i <= right; i++)
 					{
-						float point2PoY = _slope * i + _yIntercept;
-						if (point2PoY >= top && point2PoY <= bottom)
+						float pointY = _slope * i + _yIntercept;
+						if (pointY >= top && pointY <= bottom)
 						{
 							return true;
 						}
@@ -278,8 +278,8 @@ namespace TalmeVo.Framework.Physics.Collision
 				// strictly between top and bottom.
 				for (int i = left; i < right; i++)
 				{
-					float z = _slope * i + _yIntercept;
-					if (z > top && z < bottom)
+					float pointY = _slope * i + _yIntercept;
+					if (pointY > top && pointY < bottom)
 					{
 						return true;
 					}

@@ -30,7 +30,7 @@ namespace TalmeVo.Framework.Physics.Collision
 		private float _maxElapsedTime = 1f / 10f; // 10 times per second.
 
 		private Dictionary<int, Dictionary<int, List<Collider>>> _colliderList;
-		private List<Collider> _tempColliderTree;
+		private List<Collider> _pendingColliders;
 		private static int _pass;
 
 
@@ -43,7 +43,7 @@ namespace TalmeVo.Framework.Physics.Collision
 		private CollisionManager(Game game) : base (game)
 		{
 			this._colliderList = new Dictionary<int, Dictionary<int, List<Collider>>>();
-			this._tempColliderTree = new List<Collider>();
+			this._pendingColliders = new List<Collider>();
 		}
 
 
@@ -73,12 +73,12 @@ namespace TalmeVo.Framework.Physics.Collision
 			{
 				// Colliders registered while their parent had scene -1 wait here until a scene is
 				// set. The i-- after RemoveAt keeps the next element from being skipped.
-				for (int i = 0; i < _tempColliderTree.Count; i++)
+				for (int i = 0; i < _pendingColliders.Count; i++)
 				{
-					if (_tempColliderTree[i].Parent.Scene != -1)
+					if (_pendingColliders[i].Parent.Scene != -1)
 					{
-						AddCollider(_tempColliderTree[i]);
-						_tempColliderTree.RemoveAt(i);
+						AddCollider(_pendingColliders[i]);
+						_pendingColliders.RemoveAt(i);
 						i--;
 					}
 				}
@@ -133,20 +133,20 @@ namespace TalmeVo.Framework.Physics.Collision
 					bool npcStatic = npc.Static;
 					for (int j = i + 1; j < npcs.Length; j++)
 					{
-						Collider ncp = npcs[j];
-						if (!ncp.Parent.Enabled)
+						Collider otherNpc = npcs[j];
+						if (!otherNpc.Parent.Enabled)
 						{
 							continue;
 						}
 						if (npcStatic)
 						{
-							if (ncp.Static)
+							if (otherNpc.Static)
 								continue;
 						}
-						if (npc.Intersects(ncp, true))
+						if (npc.Intersects(otherNpc, true))
 						{
-							npc.RequestEvent(ncp);
-							ncp.RequestEvent(npc);
+							npc.RequestEvent(otherNpc);
+							otherNpc.RequestEvent(npc);
 						}
 					}
 
@@ -299,7 +299,7 @@ namespace TalmeVo.Framework.Physics.Collision
 				lock (_instance._colliderList)
 				{
 					// A collider whose parent has no scene yet (-1) is parked in
-					// _tempColliderTree; Update moves it once the scene is assigned.
+					// _pendingColliders; Update moves it once the scene is assigned.
 					if (collider.Parent.Scene != -1)
 					{
 						int scene = collider.Parent.Scene;
@@ -316,7 +316,7 @@ namespace TalmeVo.Framework.Physics.Collision
 						return;
 					}
 
-					_instance._tempColliderTree.Add(collider);
+					_instance._pendingColliders.Add(collider);
 				}
 			}
 			else
@@ -336,9 +336,9 @@ namespace TalmeVo.Framework.Physics.Collision
 			lock (_instance._colliderList)
 			{
 				// The lookup uses the parent's current scene and tag, so a collider is only found
-				// if neither has changed since it was added. One still waiting in _tempColliderTree
+				// if neither has changed since it was added. One still waiting in _pendingColliders
 				// for a scene is taken from there.
-				_instance._tempColliderTree.Remove(collider);
+				_instance._pendingColliders.Remove(collider);
 				int scene = collider.Parent.Scene;
 				int tag = (int)collider.Tag;
 				if (_instance._colliderList.ContainsKey(scene))
@@ -373,7 +373,7 @@ namespace TalmeVo.Framework.Physics.Collision
 			lock (_instance._colliderList)
 			{
 				_instance._colliderList.Clear();
-				_instance._tempColliderTree.Clear();
+				_instance._pendingColliders.Clear();
 			}
 		}
 
@@ -557,7 +557,7 @@ namespace TalmeVo.Framework.Physics.Collision
 			// points define the ray through the mouse; world is identity.
 			Vector3 startPoint = new Vector3(startX, startY, 0);
 			Vector3 endPoint = new Vector3(startX, startY, 1);
-			Matrix world = Matrix.CreateTranslation(Vector3.Zero);
+			Matrix world = Matrix.Identity;
 			Vector3 nearPoint, farPoint, direction;
 
 			Viewport viewport = camera.Viewport;
@@ -582,9 +582,9 @@ namespace TalmeVo.Framework.Physics.Collision
 				return new Collider[0];
 			}
 			int scene = SceneManager.CurrentScene;
-			int _tag = (int)tag;
+			int intTag = (int)tag;
 			if (!_instance._colliderList.ContainsKey(scene)
-				|| !_instance._colliderList[scene].ContainsKey(_tag))
+				|| !_instance._colliderList[scene].ContainsKey(intTag))
 			{
 				return new Collider[0];
 			}
@@ -595,9 +595,9 @@ namespace TalmeVo.Framework.Physics.Collision
 			CubeCollider cube;
 			SphereCollider sphere;
 			BoundingFrustum frustum = camera.BoundingFrustum;
-			for (i = 0; i < _instance._colliderList[scene][_tag].Count; i++)
+			for (i = 0; i < _instance._colliderList[scene][intTag].Count; i++)
 			{
-				collider = _instance._colliderList[scene][_tag][i];
+				collider = _instance._colliderList[scene][intTag][i];
 				if (!collider.Parent.Enabled)
 				{
 					continue;
@@ -632,8 +632,6 @@ namespace TalmeVo.Framework.Physics.Collision
 			}
 			Collider[] result = new Collider[visibleColliders.Count];
 			visibleColliders.CopyTo(result);
-			visibleColliders.Clear();
-			visibleColliders = null;
 			return result;
 		}
 

@@ -30,7 +30,7 @@ namespace TalmeVo.Framework.Physics.Collision
         /// <summary>
         /// Transformed main sphere bounding this collider.
         /// </summary>
-        private BoundingSphere _mainSphereTransfomed;
+        private BoundingSphere _mainSphereTransformed;
         /// <summary>
         /// Stores the names of the sub spheres for reference.
         /// </summary>
@@ -69,14 +69,14 @@ namespace TalmeVo.Framework.Physics.Collision
             {
                 // A zero radius means the cache is empty. Update clears it, so the transform is
                 // worked out once per frame.
-                if (_mainSphereTransfomed.Radius.Equals(0f))
+                if (_mainSphereTransformed.Radius.Equals(0f))
                 {
                     Matrix combinedTransforms = Transform * Parent.Transform;
 
-                    _mainSphereTransfomed = _mainSphere.Transform(combinedTransforms);
+                    _mainSphereTransformed = _mainSphere.Transform(combinedTransforms);
                 }
 
-                return _mainSphereTransfomed;
+                return _mainSphereTransformed;
             }
         }
         /// <summary>
@@ -116,7 +116,7 @@ namespace TalmeVo.Framework.Physics.Collision
             _collision = false;
             _currentlyColliding = new List<string>();
             _mainSphere = new BoundingSphere(Vector3.Zero, 10);
-            _mainSphereTransfomed = new BoundingSphere(Vector3.Zero, 0);
+            _mainSphereTransformed = new BoundingSphere(Vector3.Zero, 0);
             _subNames = new List<string>();
             _subSpheres = new Dictionary<string, BoundingSphere>();
             // An empty array marks SubBounds as not yet computed.
@@ -272,7 +272,7 @@ namespace TalmeVo.Framework.Physics.Collision
         {
             // Clearing both caches makes MainBounds and SubBounds work out their values again from
             // the transforms after this frame.
-            _mainSphereTransfomed = new BoundingSphere(Vector3.Zero, 0);
+            _mainSphereTransformed = new BoundingSphere(Vector3.Zero, 0);
             _subSpheresTransformed = new BoundingSphere[0];
 
             base.Update(gameTime);
