@@ -125,7 +125,7 @@ namespace TalmeVo.Framework.Graphics
         public static SpriteAnimation CreateAnimation(string textureSource, int textureWidth, int textureHeight, int startX, int startY, int frameWidth, int frameHeight, int frameCount, float frameRate, bool loop)
         {
             // Animation setup.
-            ISprite[] _spriteList = new ISprite[frameCount];
+            ISprite[] spriteList = new ISprite[frameCount];
             // Frames are taken left to right from startX, wrapping to the next row when they run
             // past the texture width. For textureWidth 100, startX 0, frameWidth 40: frame 2
             // starts at x 80, frame 3 at x 120 wraps to x 20 one row down.
@@ -146,11 +146,11 @@ namespace TalmeVo.Framework.Graphics
                 SpriteImage image = new SpriteImage(textureSource, sourceRect);
                 // Each frame keeps the texture source name and loads it itself when Load is
                 // called.
-                _spriteList[i] = image;
+                spriteList[i] = image;
             }
 
             // Construct.
-            return new SpriteAnimation(_spriteList, frameRate, loop);
+            return new SpriteAnimation(spriteList, frameRate, loop);
         }
 
         /// <summary>

@@ -37,10 +37,10 @@ namespace TalmeVo.Framework.Graphics.Primitives
 		/// <param name="colour">Fill colour of the rectangle.</param>
 		public RectanglePrimitive(GraphicsDevice graphicsDevice, int width, int height, Color colour) : base(graphicsDevice, width, height)
 		{
-			Color[] _buffer = new Color[width * height];
-			for (int i = 0; i < _buffer.Length; i++)
-				_buffer[i] = colour;
-			SetData(_buffer);
+			Color[] buffer = new Color[width * height];
+			for (int i = 0; i < buffer.Length; i++)
+				buffer[i] = colour;
+			SetData(buffer);
 		}
 
 		/// <summary>
@@ -65,19 +65,19 @@ namespace TalmeVo.Framework.Graphics.Primitives
 		/// <param name="backgroundColour">Background colour of the rectangle.</param>
 		public RectanglePrimitive(GraphicsDevice graphicsDevice, int width, int height, int lineWidth, Color outlineColour, Color backgroundColour) : base(graphicsDevice, width, height)
 		{
-			Color[] _buffer = new Color[width * height];
+			Color[] buffer = new Color[width * height];
 			for (int x = 0; x < width; x++)
 			{
 				for (int y = 0; y < height; y++)
 				{
 					// Pixels within lineWidth of any edge form the outline.
 					if (x < lineWidth || y < lineWidth || x >= width - lineWidth || y >= height - lineWidth)
-						_buffer[x + y * width] = outlineColour;
+						buffer[x + y * width] = outlineColour;
 					else
-						_buffer[x + y * width] = backgroundColour;
+						buffer[x + y * width] = backgroundColour;
 				}
 			}
-			SetData(_buffer);
+			SetData(buffer);
 		}
 	}
 }

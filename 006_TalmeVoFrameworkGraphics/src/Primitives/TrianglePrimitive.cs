@@ -27,7 +27,7 @@ namespace TalmeVo.Framework.Graphics.Primitives
 		public TrianglePrimitive(GraphicsDevice graphicsDevice, int width, int height) : base(graphicsDevice, width, height)
 		{
 			// The buffer is row-major, indexed x + y * width, matching the layout SetData expects.
-			Color[] _buffer = new Color[width * height];
+			Color[] buffer = new Color[width * height];
 
 			for (int x = 0; x < width; x++)
 			{
@@ -36,16 +36,16 @@ namespace TalmeVo.Framework.Graphics.Primitives
 					// The half-width of the filled row grows linearly from 0 at the top row to
 					// just under width/2 at the bottom, so the apex points up. For width 10,
 					// height 10, row 5: (5/10)*5 = 2.5, truncated to 2, filling x from 3 to 7.
-					int lineWidth = (int)(((float)y / (float)height) * ((float)width / 2.0f));
+					int lineWidth = (int)(((float)y / height) * (width / 2.0f));
 					int halfWidth = width / 2;
 					if (x >= halfWidth - lineWidth && x <= halfWidth + lineWidth)
-						_buffer[x + y * width] = Color.White;
+						buffer[x + y * width] = Color.White;
 					else
-						_buffer[x + y * width] = Color.Transparent;
+						buffer[x + y * width] = Color.Transparent;
 				}
 			}
 
-			SetData(_buffer);
+			SetData(buffer);
 		}
 
 		/// <summary>
@@ -57,22 +57,22 @@ namespace TalmeVo.Framework.Graphics.Primitives
 		/// <param name="colour">Fill colour of the triangle.</param>
 		public TrianglePrimitive(GraphicsDevice graphicsDevice, int width, int height, Color colour) : base(graphicsDevice, width, height)
 		{
-			Color[] _buffer = new Color[width * height];
+			Color[] buffer = new Color[width * height];
 
 			for (int x = 0; x < width; x++)
 			{
 				for (int y = 0; y < height; y++)
 				{
-					int lineWidth = (int)(((float)y / (float)height) * ((float)width / 2.0f));
+					int lineWidth = (int)(((float)y / height) * (width / 2.0f));
 					int halfWidth = width / 2;
 					if (x >= halfWidth - lineWidth && x <= halfWidth + lineWidth)
-						_buffer[x + y * width] = colour;
+						buffer[x + y * width] = colour;
 					else
-						_buffer[x + y * width] = Color.Transparent;
+						buffer[x + y * width] = Color.Transparent;
 				}
 			}
 
-			SetData(_buffer);
+			SetData(buffer);
 		}
 
 		/// <summary>
@@ -84,28 +84,28 @@ namespace TalmeVo.Framework.Graphics.Primitives
 		/// <param name="lineWidth">Width of the border line.</param>
 		public TrianglePrimitive(GraphicsDevice graphicsDevice, int width, int height, int lineWidth) : base(graphicsDevice, width, height)
 		{
-			Color[] _buffer = new Color[width * height];
+			Color[] buffer = new Color[width * height];
 
 			for (int x = 0; x < width; x++)
 			{
 				for (int y = 0; y < height; y++)
 				{
-					int _border = (int)(((float)y / (float)height) * ((float)width / 2.0f));
+					int border = (int)(((float)y / height) * (width / 2.0f));
 					int halfWidth = width / 2;
-					if (x >= halfWidth - _border && x <= halfWidth + _border)
+					if (x >= halfWidth - border && x <= halfWidth + border)
 					{
 						// Inside pixels near either slanted edge or in the bottom lineWidth rows
 						// form the outline; other inside pixels are left untouched, so they keep
 						// the default transparent value of the new array.
-						if (x <= (halfWidth - _border + lineWidth) || x >= (halfWidth + _border - lineWidth) || y >= height - lineWidth) 
-							_buffer[x + y * width] = Color.White;
+						if (x <= (halfWidth - border + lineWidth) || x >= (halfWidth + border - lineWidth) || y >= height - lineWidth) 
+							buffer[x + y * width] = Color.White;
 					}
 					else
-						_buffer[x + y * width] = Color.Transparent;
+						buffer[x + y * width] = Color.Transparent;
 				}
 			}
 
-			SetData(_buffer);
+			SetData(buffer);
 		}
 
 		/// <summary>
@@ -119,30 +119,30 @@ namespace TalmeVo.Framework.Graphics.Primitives
 		/// <param name="backgroundColour">Background colour of the triangle.</param>
 		public TrianglePrimitive(GraphicsDevice graphicsDevice, int width, int height, int lineWidth, Color outlineColour, Color backgroundColour) : base(graphicsDevice, width, height)
 		{
-			Color[] _buffer = new Color[width * height];
+			Color[] buffer = new Color[width * height];
 
 			for (int x = 0; x < width; x++)
 			{
 				for (int y = 0; y < height; y++)
 				{
-					int _border = (int)(((float)y / (float)height) * ((float)width / 2.0f));
+					int border = (int)(((float)y / height) * (width / 2.0f));
 					int halfWidth = width / 2;
 
-					if (x >= halfWidth - _border && x <= halfWidth + _border)
+					if (x >= halfWidth - border && x <= halfWidth + border)
 					{
 						// Same outline test as the border-only constructor, but interior pixels
 						// get the background colour instead of staying transparent.
-						if (x <= (halfWidth - _border + lineWidth) || x >= (halfWidth + _border - lineWidth) || y >= height - lineWidth)
-							_buffer[x + y * width] = outlineColour;
+						if (x <= (halfWidth - border + lineWidth) || x >= (halfWidth + border - lineWidth) || y >= height - lineWidth)
+							buffer[x + y * width] = outlineColour;
 						else
-							_buffer[x + y * width] = backgroundColour;
+							buffer[x + y * width] = backgroundColour;
 					}
 					else
-						_buffer[x + y * width] = Color.Transparent;
+						buffer[x + y * width] = Color.Transparent;
 				}
 			}
 
-			SetData(_buffer);
+			SetData(buffer);
 		}
 	}
 }

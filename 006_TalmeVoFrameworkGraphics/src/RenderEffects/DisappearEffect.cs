@@ -1,6 +1,6 @@
 #region File Description
 //-----------------------------------------------------------------------------
-// DissolveEffect.cs
+// DisappearEffect.cs
 //
 // Implements an effect on what is drawn to fade away into the distance.
 //-----------------------------------------------------------------------------
