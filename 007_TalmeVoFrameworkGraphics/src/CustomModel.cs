@@ -179,7 +179,7 @@ namespace TalmeVo.Framework.Graphics
                 {
                     MeshTag tag = _model.Meshes[j].MeshParts[i].Tag as MeshTag;
                     if (tag != null)
-                        tag.CashedEffect = _model.Meshes[j].MeshParts[i].Effect;
+                        tag.CachedEffect = _model.Meshes[j].MeshParts[i].Effect;
                 }
             }
         }
@@ -212,7 +212,7 @@ namespace TalmeVo.Framework.Graphics
                     if (effect != null)
                     {
                         MeshTag tag = new MeshTag(effect.DiffuseColor, effect.Texture, effect.SpecularPower);
-                        tag.CashedEffect = effect;
+                        tag.CachedEffect = effect;
 
                         _model.Meshes[j].MeshParts[i].Tag = tag;
                     }
@@ -231,9 +231,9 @@ namespace TalmeVo.Framework.Graphics
                 for (int i = 0; i < _model.Meshes[j].MeshParts.Count; i++)
                 {
                     MeshTag tag = _model.Meshes[j].MeshParts[i].Tag as MeshTag;
-                    if (tag != null && tag.CashedEffect != null)
+                    if (tag != null && tag.CachedEffect != null)
                     {
-                        _model.Meshes[j].MeshParts[i].Effect = tag.CashedEffect;
+                        _model.Meshes[j].MeshParts[i].Effect = tag.CachedEffect;
                     }
                 }
             }
@@ -297,7 +297,7 @@ namespace TalmeVo.Framework.Graphics
             else if (val is Texture2D)
             {
                 // Texture2D is cast up because SetValue takes the base Texture type.
-                effect.Parameters[paramName].SetValue((Texture)(Texture2D)val);
+                effect.Parameters[paramName].SetValue((Texture2D)val);
             }
             else if (val is Texture)
             {

@@ -67,7 +67,7 @@ namespace TalmeVo.Framework.Graphics
         /// <summary>
         /// Holds the reference to the model to be rendered
         /// </summary>
-        public string ModelSorce
+        public string ModelSource
         {
             get { return _modelSource; }
             set { _modelSource = value; }
@@ -190,9 +190,9 @@ namespace TalmeVo.Framework.Graphics
             BoundingSphere mergedSphere = new BoundingSphere( Vector3.Zero, 0 );
             // The loop runs over meshes. Each mesh's sphere is moved by the transform of its
             // parent bone before merging.
-            for ( int boneIndex = 0 ; boneIndex < _model.Meshes.Count ; boneIndex++ )
+            for ( int meshIndex = 0 ; meshIndex < _model.Meshes.Count ; meshIndex++ )
             {
-                var boundingSphere = _model.Meshes[ boneIndex ].BoundingSphere.Transform( _modelTransform[ _model.Meshes[ boneIndex ].ParentBone.Index ] );
+                var boundingSphere = _model.Meshes[ meshIndex ].BoundingSphere.Transform( _modelTransform[ _model.Meshes[ meshIndex ].ParentBone.Index ] );
                 mergedSphere = BoundingSphere.CreateMerged( mergedSphere , boundingSphere );
             }
             _bounds = mergedSphere;

@@ -13,11 +13,11 @@ namespace TalmeVo.Framework.Graphics
         public Texture2D Texture { get; set; }
         public float SpecularPower { get; set; }
 
-        public Effect CashedEffect { get; set; }
+        public Effect CachedEffect { get; set; }
 
         public MeshTag(Vector3 colour, Texture2D texture, float specularPower)
         {
-            CashedEffect = null;
+            CachedEffect = null;
             Colour = colour;
             SpecularPower = specularPower;
             Texture = texture;

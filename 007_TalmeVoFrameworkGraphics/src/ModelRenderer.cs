@@ -123,7 +123,6 @@ namespace TalmeVo.Framework.Graphics
                 // The component transform comes first, then the parent's, so the model is placed
                 // within its parent.
                 Matrix matrix = Transform * Parent.Transform;
-                _model.Bounds.Transform(matrix);
 
                 GraphicsDevice device = SceneManager.GraphicsDevice;
                 // Blend, depth and rasterizer states are set on every draw, so states left by

@@ -42,9 +42,8 @@ namespace TalmeVo.Framework.Graphics.Primitives
                 // work out a matrix which transform from model space to world space, as Draw does
                 Matrix matrix = TransformationMatrix();
 
-                // transform using the negative centre to put the bounds in model space
-                BoundingSphere boundsInWorldSpace = new BoundingSphere();
-                boundsInWorldSpace = _bounds.Transform(matrix);
+                // transform the bounds from model space into world space
+                BoundingSphere boundsInWorldSpace = _bounds.Transform(matrix);
 
                 return boundsInWorldSpace;
             }
