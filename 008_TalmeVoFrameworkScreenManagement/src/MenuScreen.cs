@@ -22,7 +22,7 @@ namespace TalmeVo.Framework.ScreenManagement
 		/// </summary>
 		static Color _entryColour = Color.White;
 		static InputOptions _menuCancel = new InputOptions(new Buttons[] { Buttons.B, Buttons.Back }, new Keys[] { Keys.Escape, Keys.Back });
-		static InputOptions _menuConfrim = new InputOptions(new Buttons[] { Buttons.A, Buttons.Start }, new Keys[] { Keys.Enter, Keys.Space });
+		static InputOptions _menuConfirm = new InputOptions(new Buttons[] { Buttons.A, Buttons.Start }, new Keys[] { Keys.Enter, Keys.Space });
 		static InputOptions _menuSelectionDown = new InputOptions(new Buttons[] { Buttons.DPadDown, Buttons.LeftThumbstickDown }, new Keys[] { Keys.Down, Keys.S });
 		static InputOptions _menuSelectionLeft = new InputOptions(new Buttons[] { Buttons.DPadLeft, Buttons.LeftThumbstickLeft }, new Keys[] { Keys.Left, Keys.A });
 		static InputOptions _menuSelectionRight = new InputOptions(new Buttons[] { Buttons.DPadRight, Buttons.LeftThumbstickRight }, new Keys[] { Keys.Right, Keys.D });
@@ -68,10 +68,10 @@ namespace TalmeVo.Framework.ScreenManagement
 		/// <summary>
 		/// The input assigned to the confim menu action.
 		/// </summary>
-		public static InputOptions MenuConfrim
+		public static InputOptions MenuConfirm
 		{
-			get { return _menuConfrim; }
-			set { _menuConfrim = value; }
+			get { return _menuConfirm; }
+			set { _menuConfirm = value; }
 		}
 
 		/// <summary>
@@ -279,7 +279,7 @@ namespace TalmeVo.Framework.ScreenManagement
 				OnCancel(playerIndex);
 			}
 			// Did the player confrim this action?
-			else if (MenuConfrim.IsPressed(ControllingPlayer, out playerIndex))
+			else if (MenuConfirm.IsPressed(ControllingPlayer, out playerIndex))
 			{
 				OnConfirm(_selectedEntry, playerIndex);
 			}

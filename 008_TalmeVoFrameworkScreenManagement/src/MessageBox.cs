@@ -196,9 +196,9 @@ namespace TalmeVo.Framework.ScreenManagement
         public static void ShowMessageBox(string message, PlayerIndex? controllingPlayer)
         {
             // Empty action, so a plain message box only closes when confirmed.
-            MessageBoxAction dele = delegate(int index, PlayerIndex playerIndex)
+            MessageBoxAction action = delegate(int index, PlayerIndex playerIndex)
                                     { };
-            new MessageBox(message, new[] {Buttons.A}, new[] {"OK"}, dele) {ControllingPlayer = controllingPlayer}.ShowScreen();
+            new MessageBox(message, new[] {Buttons.A}, new[] {"OK"}, action) {ControllingPlayer = controllingPlayer}.ShowScreen();
         }
 
         public static void ShowDialogueBox(string message, MessageBoxAction actions, PlayerIndex? controllingPlayer)

@@ -185,10 +185,10 @@ namespace TalmeVo.Framework.ScreenManagement
             // first and counts as the top of the stack.
             while (screenList.Count > 0)
             {
-                int eindex = screenList.Count - 1;
-                GameScreen screen = screenList[eindex];
+                int index = screenList.Count - 1;
+                GameScreen screen = screenList[index];
 
-                screenList.RemoveAt(eindex);
+                screenList.RemoveAt(index);
 
                 screen.Update(gameTime, gotFocus, isCoveredByOtherScreen);
 
