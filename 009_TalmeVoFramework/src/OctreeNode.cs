@@ -190,9 +190,9 @@ namespace TalmeVo.Framework
             }
             else
             {
-                var temp = new T[_items.Count];
-                _items.CopyTo(temp, 0);
-                items.Add(temp);
+                var leafItems = new T[_items.Count];
+                _items.CopyTo(leafItems, 0);
+                items.Add(leafItems);
             }
 
             return items.ToArray();
