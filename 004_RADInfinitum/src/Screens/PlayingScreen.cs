@@ -240,11 +240,11 @@ namespace RAD_Infinitum.Screens
                     {
                         if (r.NextDouble() < 0.2)
                         {
-                            Entity temp = GameplayObjects.AddAsteroidToScene(scene);
-                            temp.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
-                            temp.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
-                            temp.Transform.Scale *= new Vector3((float)(r.NextDouble() * 2) + 0.5f);
-                            entities.Add(temp);
+                            Entity asteroid = GameplayObjects.AddAsteroidToScene(scene);
+                            asteroid.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
+                            asteroid.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
+                            asteroid.Transform.Scale *= new Vector3((float)(r.NextDouble() * 2) + 0.5f);
+                            entities.Add(asteroid);
                         }
                     }
                 }
@@ -261,7 +261,7 @@ namespace RAD_Infinitum.Screens
 
             #region Enemy Wave 1
             Entity[] waveOne = new Entity[6];
-            Entity[] tempFWO = entities.ToArray();
+            Entity[] waveOneObstacles = entities.ToArray();
             // Every slot is filled before any drone is created, so the wave array has no null
             // entries when it is handed to each drone.
             for (int i = 0; i < waveOne.Length; i++)
@@ -276,7 +276,7 @@ namespace RAD_Infinitum.Screens
             for (int i = 1; i < waveOne.Length; i++)
             {
                 // Each drone receives its own wave array, its two bolts and the obstacle list.
-                waveOne[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref waveOne, new Entity[] { bolts[i], bolts[i + (waveOne.Length)] }, ref tempFWO);
+                waveOne[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref waveOne, new Entity[] { bolts[i], bolts[i + (waveOne.Length)] }, ref waveOneObstacles);
                 // The wave stays hidden and inactive until waypoint 2 is reached.
                 waveOne[i].Enabled = false;
                 waveOne[i].Visible = false;
@@ -286,8 +286,8 @@ namespace RAD_Infinitum.Screens
 
             #region Wave 2
             Entity[] waveTwo = new Entity[20];
-            List<Entity> wvTwo1 = new List<Entity>();
-            List<Entity> wvTwo2 = new List<Entity>();
+            List<Entity> squadOne = new List<Entity>();
+            List<Entity> squadTwo = new List<Entity>();
             for (int i = 0; i < waveTwo.Length; i++)
             {
                 waveTwo[i] = new Entity();
@@ -295,54 +295,54 @@ namespace RAD_Infinitum.Screens
                 // rally point and treats the other squad and the asteroids as obstacles.
                 if (i % 2 == 0)
                 {
-                    wvTwo1.Add(waveTwo[i]);
+                    squadOne.Add(waveTwo[i]);
                 }
                 else
                 {
-                    wvTwo2.Add(waveTwo[i]);
+                    squadTwo.Add(waveTwo[i]);
                 }
             }
 
             Entity rallyPointCarrier1 = new Entity();
             rallyPointCarrier1.Name = "RallyPoint";
             rallyPointCarrier1.Transform.Position = new Vector3(2500, 0, -7500);
-            wvTwo1.Add(rallyPointCarrier1);
+            squadOne.Add(rallyPointCarrier1);
             scene.AddEntity(rallyPointCarrier1);
 
             Entity rallyPointCarrier2 = new Entity();
             rallyPointCarrier2.Name = "RallyPoint";
             rallyPointCarrier2.Transform.Position = new Vector3(0, 0, -5000);
-            wvTwo2.Add(rallyPointCarrier2);
+            squadTwo.Add(rallyPointCarrier2);
             scene.AddEntity(rallyPointCarrier2);
 
-            Vector3 temp2;
-            Entity[] tempFWT;
-            List<Entity> all;
+            Vector3 rallyPosition;
+            Entity[] squad;
+            List<Entity> squadObstacles;
             for (int i = 0; i < waveTwo.Length; i++)
             {
                 if (i % 2 == 0)
                 {
-                    temp2 = rallyPointCarrier1.Transform.Position;
-                    tempFWT = wvTwo1.ToArray();
-                    all = new List<Entity>(wvTwo2.ToArray());
+                    rallyPosition = rallyPointCarrier1.Transform.Position;
+                    squad = squadOne.ToArray();
+                    squadObstacles = new List<Entity>(squadTwo.ToArray());
                 }
                 else
                 {
-                    temp2 = rallyPointCarrier2.Transform.Position;
-                    tempFWT = wvTwo2.ToArray();
-                    all = new List<Entity>(wvTwo1.ToArray());
+                    rallyPosition = rallyPointCarrier2.Transform.Position;
+                    squad = squadTwo.ToArray();
+                    squadObstacles = new List<Entity>(squadOne.ToArray());
                 }
 
-                all.AddRange(entities.ToArray());
-                Entity[] wv = all.ToArray();
+                squadObstacles.AddRange(entities.ToArray());
+                Entity[] obstacles = squadObstacles.ToArray();
 
-                waveTwo[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref tempFWT, new Entity[] { bolts[i + 5], bolts[i + waveTwo.Length + 5] }, ref wv);
+                waveTwo[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref squad, new Entity[] { bolts[i + 5], bolts[i + waveTwo.Length + 5] }, ref obstacles);
                 waveTwo[i].Name = "Drone";
                 waveTwo[i].Enabled = false;
                 waveTwo[i].Visible = false;
                 // The offsets step 250 on X and Z around the squad's rally point. For example,
                 // drone 0 starts at rally point + (-2500,0,-2500).
-                waveTwo[i].Transform.Position = temp2 + new Vector3(i * 250 - 2500, 0, i * 250 - 2500);
+                waveTwo[i].Transform.Position = rallyPosition + new Vector3(i * 250 - 2500, 0, i * 250 - 2500);
             }
             #endregion
 
@@ -528,7 +528,7 @@ namespace RAD_Infinitum.Screens
             #endregion
 
             #region Scatter Asteroids
-            List<Entity> tempE = new List<Entity>();
+            List<Entity> asteroids = new List<Entity>();
             for (int i = -4; i < 4; i++)
             {
                 for (int j = -4; j < 4; j++)
@@ -537,11 +537,11 @@ namespace RAD_Infinitum.Screens
                     {
                         if (r.NextDouble() < 0.2)
                         {
-                            Entity temp = GameplayObjects.AddAsteroidToScene(scene);
-                            temp.Transform.Position = new Vector3((i * 2000) + (float)r.NextDouble() * 200 + 10000, j * 1000 + (float)r.NextDouble() * 1000, (k * 2000) + (float)r.NextDouble() * 2000 - 10000);
-                            temp.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
-                            temp.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
-                            tempE.Add(temp);
+                            Entity asteroid = GameplayObjects.AddAsteroidToScene(scene);
+                            asteroid.Transform.Position = new Vector3((i * 2000) + (float)r.NextDouble() * 200 + 10000, j * 1000 + (float)r.NextDouble() * 1000, (k * 2000) + (float)r.NextDouble() * 2000 - 10000);
+                            asteroid.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
+                            asteroid.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
+                            asteroids.Add(asteroid);
                         }
                     }
                 }
@@ -567,12 +567,12 @@ namespace RAD_Infinitum.Screens
             waveE[0] = rallyPoint;
             scene.AddEntity(rallyPoint);
 
-            Entity tempE2 = new Entity();
-            tempE2.Name = "RallyPoint";
-            tempE2.Transform.Position = new Vector3(21000, 1000, -5000);
-            waveTwo[0] = tempE2;
-            scene.AddEntity(tempE2);
-            Entity[] obst = tempE.ToArray();
+            Entity waveTwoRallyPoint = new Entity();
+            waveTwoRallyPoint.Name = "RallyPoint";
+            waveTwoRallyPoint.Transform.Position = new Vector3(21000, 1000, -5000);
+            waveTwo[0] = waveTwoRallyPoint;
+            scene.AddEntity(waveTwoRallyPoint);
+            Entity[] obstacles = asteroids.ToArray();
 
             for (int i = 1; i < waveE.Length; i++)
             {
@@ -586,7 +586,7 @@ namespace RAD_Infinitum.Screens
 
             for (int i = 1; i < waveE.Length; i++)
             {
-                waveE[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref waveE, new Entity[] { bolts[i], bolts[i + waveE.Length] }, ref obst);
+                waveE[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref waveE, new Entity[] { bolts[i], bolts[i + waveE.Length] }, ref obstacles);
                 // Wave one is active from the start and sits between the spawn point and the first
                 // waypoint.
                 waveE[i].Enabled = true;
@@ -598,7 +598,7 @@ namespace RAD_Infinitum.Screens
             #region Setup wave 2
             for (int i = 1; i < waveTwo.Length; i++)
             {
-                waveTwo[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref waveTwo, new Entity[] { bolts[i + waveE.Length], bolts[i + waveE.Length + waveTwo.Length] }, ref obst);
+                waveTwo[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref waveTwo, new Entity[] { bolts[i + waveE.Length], bolts[i + waveE.Length + waveTwo.Length] }, ref obstacles);
                 waveTwo[i].Enabled = false;
                 waveTwo[i].Visible = false;
                 waveTwo[i].Transform.Position = new Vector3(21000 - i * 250, 0, -9000);
@@ -765,22 +765,22 @@ namespace RAD_Infinitum.Screens
                         // At most four wreck parts spawn per selected cell, at 10% per cell.
                         if (r.NextDouble() < 0.1)
                         {
-                            Entity temp = GameplayObjects.AddBrokenCockpitToScene(scene);
-                            temp.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
-                            temp.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
-                            entities.Add(temp);
-                            Entity temp3 = GameplayObjects.AddBrokenWingToScene(scene);
-                            temp3.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
-                            temp3.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
-                            entities.Add(temp3);
-                            Entity temp2 = GameplayObjects.AddBrokenFuselageToScene(scene);
-                            temp2.Transform.Position = new Vector3(i * 1000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 1000 - (float)(r.NextDouble() * 2000));
-                            temp2.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
-                            entities.Add(temp2);
-                            Entity temp4 = GameplayObjects.AddBrokenEngineToScene(scene);
-                            temp4.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
-                            temp4.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
-                            entities.Add(temp4);
+                            Entity cockpit = GameplayObjects.AddBrokenCockpitToScene(scene);
+                            cockpit.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
+                            cockpit.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
+                            entities.Add(cockpit);
+                            Entity wing = GameplayObjects.AddBrokenWingToScene(scene);
+                            wing.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
+                            wing.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
+                            entities.Add(wing);
+                            Entity fuselage = GameplayObjects.AddBrokenFuselageToScene(scene);
+                            fuselage.Transform.Position = new Vector3(i * 1000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 1000 - (float)(r.NextDouble() * 2000));
+                            fuselage.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
+                            entities.Add(fuselage);
+                            Entity engine = GameplayObjects.AddBrokenEngineToScene(scene);
+                            engine.Transform.Position = new Vector3(i * 2000 + (float)(r.NextDouble() * 2000), j * 1000 + (float)(r.NextDouble() * 1000), k * 2000 - (float)(r.NextDouble() * 2000));
+                            engine.Transform.Rotation = new Vector3((float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360), (float)(r.NextDouble() * 360));
+                            entities.Add(engine);
                         }
                     }
                 }
@@ -797,7 +797,7 @@ namespace RAD_Infinitum.Screens
 
             #region Setup wave 1
             // An empty obstacle array means these drones have nothing to avoid.
-            Entity[] tmpPO = new Entity[0];
+            Entity[] noObstacles = new Entity[0];
             Entity[] firstWave = new Entity[31];
 
 
@@ -813,7 +813,7 @@ namespace RAD_Infinitum.Screens
             for (int i = 1; i < firstWave.Length; i++)
             {
                 // The highest bolt index used here is 231, inside the 250 allocated.
-                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref tmpPO);
+                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref noObstacles);
                 firstWave[i].Enabled = true;
                 firstWave[i].Visible = true;
                 firstWave[i].Transform.Position = new Vector3(i * 250 - 1250, 0, 11000);
@@ -833,7 +833,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < secondWave.Length; i++)
             {
-                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref tmpPO);
+                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref noObstacles);
                 secondWave[i].Enabled = false;
                 secondWave[i].Visible = false;
                 // The 100 reserve drones sit in rows of 20, with X cycling from -2000 to 17000.
@@ -986,7 +986,7 @@ namespace RAD_Infinitum.Screens
             #region Setup firstWave
             Entity[] firstWave = new Entity[21];
             Entity[] secondWave = new Entity[40];
-            Entity[] tempObs = new Entity[0];
+            Entity[] noObstacles = new Entity[0];
 
             for (int i = 0; i < firstWave.Length; i++)
             {
@@ -1002,7 +1002,7 @@ namespace RAD_Infinitum.Screens
             scene.AddEntity(firstWave[0]);
             for (int i = 1; i < firstWave.Length; i++)
             {
-                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref tempObs);
+                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref noObstacles);
                 // The first wave starts enabled, spread over X in 500 steps and staggered by 500
                 // on Z.
                 firstWave[i].Transform.Position = new Vector3((i % 10 - 5) * 500, 0, -5000 - ((i % 2) * 500));
@@ -1010,19 +1010,19 @@ namespace RAD_Infinitum.Screens
             #endregion
 
             #region Setup secondWave
-            List<Entity> wv1 = new List<Entity>();
-            List<Entity> wv2 = new List<Entity>();
+            List<Entity> squadOne = new List<Entity>();
+            List<Entity> squadTwo = new List<Entity>();
 
             Entity rallyPoint0 = new Entity();
             rallyPoint0.Name = "RallyPoint";
             rallyPoint0.Transform.Position = new Vector3(0, 0, -22000);
-            wv1.Add(rallyPoint0);
+            squadOne.Add(rallyPoint0);
             scene.AddEntity(rallyPoint0);
 
             Entity rallyPoint1 = new Entity();
             rallyPoint1.Name = "RallyPoint";
             rallyPoint1.Transform.Position = new Vector3(0, 0, -22000);
-            wv2.Add(rallyPoint1);
+            squadTwo.Add(rallyPoint1);
             scene.AddEntity(rallyPoint1);
 
 
@@ -1032,38 +1032,34 @@ namespace RAD_Infinitum.Screens
                 secondWave[i] = new Entity();
                 if (i % 2 == 0)
                 {
-                    wv1.Add(secondWave[i]);
+                    squadOne.Add(secondWave[i]);
                 }
                 else
                 {
-                    wv2.Add(secondWave[i]);
+                    squadTwo.Add(secondWave[i]);
                 }
             }
 
-            Vector3 temp;
+            Vector3 rallyPosition;
             for (int i = 0; i < secondWave.Length; i++)
             {
                 if (i % 2 == 0)
                 {
-                    temp = rallyPoint0.Transform.Position;
-                    wv1.ToArray();
-                    wv2.ToArray();
+                    rallyPosition = rallyPoint0.Transform.Position;
                 }
                 else
                 {
-                    temp = rallyPoint1.Transform.Position;
-                    wv2.ToArray();
-                    wv1.ToArray();
+                    rallyPosition = rallyPoint1.Transform.Position;
                 }
 
                 // All second-wave drones share one wave array, whichever squad their rally point
                 // comes from.
-                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref tempObs);
+                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref noObstacles);
                 secondWave[i].Enabled = false;
                 secondWave[i].Visible = false;
                 // The X offset cycles every 10 drones and the Z offset every 4. For example, drone
                 // 5 starts at rally point + (-1250,0,250).
-                secondWave[i].Transform.Position = temp + new Vector3((i % 10) * 250 - 2500, 0, (i % 4) * 250);
+                secondWave[i].Transform.Position = rallyPosition + new Vector3((i % 10) * 250 - 2500, 0, (i % 4) * 250);
             }
             #endregion
 
@@ -1236,14 +1232,14 @@ namespace RAD_Infinitum.Screens
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        Entity temp = GameplayObjects.AddMineToScene(scene);
-                        temp.Transform.Position = new Vector3(i * 2000 - 5000, j * 1000 - 1000, k * -10000 - 1000);
-                        entities.Add(temp);
+                        Entity mine = GameplayObjects.AddMineToScene(scene);
+                        mine.Transform.Position = new Vector3(i * 2000 - 5000, j * 1000 - 1000, k * -10000 - 1000);
+                        entities.Add(mine);
                     }
                 }
             }
 
-            List<Entity> wv1 = new List<Entity>();
+            List<Entity> asteroids = new List<Entity>();
             for (int i = -2; i < 2; i++)
             {
                 for (int j = -2; j < 2; j++)
@@ -1252,11 +1248,11 @@ namespace RAD_Infinitum.Screens
                     {
                         if (r.NextDouble() < 0.2)
                         {
-                            Entity temp = GameplayObjects.AddAsteroidToScene(scene);
-                            temp.Transform.Position = new Vector3(i * 1000 + (float)r.NextDouble() * 1000, j * 1000 + (float)r.NextDouble() * 1000, k * 1000 + (float)r.NextDouble() * 1000);
-                            temp.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
-                            temp.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
-                            wv1.Add(temp);
+                            Entity asteroid = GameplayObjects.AddAsteroidToScene(scene);
+                            asteroid.Transform.Position = new Vector3(i * 1000 + (float)r.NextDouble() * 1000, j * 1000 + (float)r.NextDouble() * 1000, k * 1000 + (float)r.NextDouble() * 1000);
+                            asteroid.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
+                            asteroid.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
+                            asteroids.Add(asteroid);
                         }
                     }
                 }
@@ -1275,7 +1271,7 @@ namespace RAD_Infinitum.Screens
             #region Add First and Second Wave
             Entity[] firstWave = new Entity[11];
             Entity[] secondWave = new Entity[41];
-            Entity[] tempObs = wv1.ToArray();
+            Entity[] obstacles = asteroids.ToArray();
 
             //Setup firstWave
             firstWave[0] = new Entity();
@@ -1288,7 +1284,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < firstWave.Length; i++)
             {
-                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref tempObs);
+                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref obstacles);
                 firstWave[i].Enabled = false;
                 firstWave[i].Visible = false;
                 firstWave[i].Transform.Position = new Vector3(-(i * 250), 0, -9000);
@@ -1306,7 +1302,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < secondWave.Length; i++)
             {
-                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref tempObs);
+                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref obstacles);
                 secondWave[i].Enabled = false;
                 secondWave[i].Visible = false;
                 secondWave[i].Transform.Position = new Vector3(i * 250 - 2500, 0, i * 250 - 26000);
@@ -1520,7 +1516,7 @@ namespace RAD_Infinitum.Screens
             #endregion
 
             #region Add Asteroids
-            List<Entity> wv1 = new List<Entity>();
+            List<Entity> asteroids = new List<Entity>();
             for (int i = -2; i < 2; i++)
             {
                 for (int j = -3; j < 3; j++)
@@ -1529,11 +1525,11 @@ namespace RAD_Infinitum.Screens
                     {
                         if (r.NextDouble() < 0.2)
                         {
-                            Entity temp = GameplayObjects.AddAsteroidToScene(scene);
-                            temp.Transform.Position = new Vector3(i * 1000 + (float)r.NextDouble() * 1000, j * 1000 + (float)r.NextDouble() * 1000, k * 1000 + (float)r.NextDouble() * 1000);
-                            temp.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
-                            temp.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
-                            wv1.Add(temp);
+                            Entity asteroid = GameplayObjects.AddAsteroidToScene(scene);
+                            asteroid.Transform.Position = new Vector3(i * 1000 + (float)r.NextDouble() * 1000, j * 1000 + (float)r.NextDouble() * 1000, k * 1000 + (float)r.NextDouble() * 1000);
+                            asteroid.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
+                            asteroid.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
+                            asteroids.Add(asteroid);
                         }
                     }
                 }
@@ -1548,9 +1544,9 @@ namespace RAD_Infinitum.Screens
             scene.AddEntity(carrier);
 
             // The human carrier is added to the obstacle list so drones steer around it.
-            List<Entity> wv4 = new List<Entity>(wv1.ToArray());
-            wv4.Add(carrier);
-            Entity[] entities = wv4.ToArray();
+            List<Entity> obstacles = new List<Entity>(asteroids.ToArray());
+            obstacles.Add(carrier);
+            Entity[] entities = obstacles.ToArray();
 
             Entity[] firstWave = new Entity[51];
             Entity[] secondWave = new Entity[51];
@@ -1794,7 +1790,7 @@ namespace RAD_Infinitum.Screens
             #endregion
 
             #region Scatter Asteroids
-            List<Entity> obst = new List<Entity>();
+            List<Entity> asteroids = new List<Entity>();
             for (int i = -4; i < 4; i++)
             {
                 for (int j = -3; j < 3; j++)
@@ -1803,11 +1799,11 @@ namespace RAD_Infinitum.Screens
                     {
                         if (r.NextDouble() < 0.2)
                         {
-                            Entity temp = GameplayObjects.AddAsteroidToScene(scene);
-                            temp.Transform.Position = new Vector3(i * 2000 + (float)r.NextDouble() * 2000, j * 1000 + (float)r.NextDouble() * 1000, k * 2000 - (float)r.NextDouble() * 2000);
-                            temp.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
-                            temp.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
-                            obst.Add(temp);
+                            Entity asteroid = GameplayObjects.AddAsteroidToScene(scene);
+                            asteroid.Transform.Position = new Vector3(i * 2000 + (float)r.NextDouble() * 2000, j * 1000 + (float)r.NextDouble() * 1000, k * 2000 - (float)r.NextDouble() * 2000);
+                            asteroid.Transform.Rotation = new Vector3((float)r.NextDouble() * 360, (float)r.NextDouble() * 360, (float)r.NextDouble() * 360);
+                            asteroid.Transform.Scale *= new Vector3((float)r.NextDouble() * 2 + 0.5f);
+                            asteroids.Add(asteroid);
                         }
                     }
                 }
@@ -1817,7 +1813,7 @@ namespace RAD_Infinitum.Screens
             #region Setup Waves
             Entity[] firstWave = new Entity[41];
             Entity[] secondWave = new Entity[51];
-            Entity[] tempObst = obst.ToArray();
+            Entity[] obstacles = asteroids.ToArray();
 
             //Setup firstWave
             firstWave[0] = new Entity();
@@ -1830,7 +1826,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < firstWave.Length; i++)
             {
-                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref tempObst);
+                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref obstacles);
                 firstWave[i].Enabled = false;
                 firstWave[i].Visible = false;
                 firstWave[i].Transform.Position = new Vector3(i * 250 - 2500, 0, i * 250 - 26000);
@@ -1848,7 +1844,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < secondWave.Length; i++)
             {
-                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref tempObst);
+                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref obstacles);
                 secondWave[i].Enabled = false;
                 secondWave[i].Visible = false;
                 secondWave[i].Transform.Position = new Vector3(i * 250 - 2500, 0, i * 250 - 26000);
@@ -2049,7 +2045,7 @@ namespace RAD_Infinitum.Screens
 
             #region Setup Wave 1
             Entity[] firstWave = new Entity[50];
-            Entity[] tempObs = new Entity[0];
+            Entity[] noObstacles = new Entity[0];
 
             for (int i = 0; i < firstWave.Length; i++)
             {
@@ -2060,7 +2056,7 @@ namespace RAD_Infinitum.Screens
             // releases them in batches.
             for (int i = 0; i < firstWave.Length; i++)
             {
-                firstWave[i] = GameplayObjects.AddFastEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref tempObs);
+                firstWave[i] = GameplayObjects.AddFastEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref noObstacles);
                 firstWave[i].Enabled = false;
                 firstWave[i].Visible = false;
                 firstWave[i].Transform.Position = new Vector3(21000 - i * 250, 0, -7500);
@@ -2148,7 +2144,7 @@ namespace RAD_Infinitum.Screens
             #endregion
 
             #region Setup Wave 1
-            Entity[] tempObs = new Entity[0];
+            Entity[] noObstacles = new Entity[0];
             Entity[] firstWave = new Entity[21];
             //Rallypoint
             Entity rallyPoint = new Entity();
@@ -2163,7 +2159,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < firstWave.Length; i++)
             {
-                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref tempObs);
+                firstWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref firstWave, new Entity[] { bolts[i], bolts[i + firstWave.Length] }, ref noObstacles);
                 firstWave[i].Enabled = false;
                 firstWave[i].Visible = false;
                 // The first survival wave lines up 200 apart along X at z = -4500.
@@ -2186,7 +2182,7 @@ namespace RAD_Infinitum.Screens
             }
             for (int i = 1; i < secondWave.Length; i++)
             {
-                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref tempObs);
+                secondWave[i] = GameplayObjects.AddEnemyDroneToScene(scene, new Entity[] { playerEntity }, ref secondWave, new Entity[] { bolts[i + firstWave.Length], bolts[i + firstWave.Length + secondWave.Length] }, ref noObstacles);
                 secondWave[i].Enabled = false;
                 secondWave[i].Visible = false;
                 secondWave[i].Transform.Position = new Vector3((i % 20) * 200 - 2000, 0f, -4500f);
@@ -2287,19 +2283,19 @@ namespace RAD_Infinitum.Screens
             MovementBehaviour movement = new MovementBehaviour(2.0f);
             counter.AddBehaviour("Forward", movement);
 
-            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity pt, float et, Vector3 psn, Vector3 vel)
+            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
                 // During the first second, streak particles are laid ahead of and behind the ship
                 // along its velocity.
-                if (et < 1)
+                if (elapsed < 1)
                 {
                     ParticleEffect pe = scene.GetComponent("Jump Effect") as ParticleEffect;
-                    pe.AddParticle(psn - (vel * 10), vel);
-                    pe.AddParticle(psn + (vel * 10), vel);
-                    GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(et));
+                    pe.AddParticle(position - (velocity * 10), velocity);
+                    pe.AddParticle(position + (velocity * 10), velocity);
+                    GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(elapsed));
                     new FaceEntity(jumpEntity).Apply(gt, cameraEntity);
                 }
-                else if (et > 3)
+                else if (elapsed > 3)
                 {
                     SceneManager.RemoveScene(SceneObject.JUMP_SCENE_OUT);
                     // UseInJump routes through the jump-in cutscene. Otherwise the game goes
@@ -2369,10 +2365,10 @@ namespace RAD_Infinitum.Screens
             AICore counter = new AICore();
             MovementBehaviour movement = new MovementBehaviour(200f);
             counter.AddBehaviour("Forward", movement);
-            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity pt, float et, Vector3 psn, Vector3 vel)
+            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
                 // After 3 s control passes to the level stored in AfterJumpScene.
-                if (et > 3)
+                if (elapsed > 3)
                 {
                     if (_levels.ContainsKey(GameplayObjects.AfterJumpScene))
                     {
@@ -2384,15 +2380,15 @@ namespace RAD_Infinitum.Screens
                         throw new Exception("There isn't a registered level with identifier " + GameplayObjects.NextScene + ".");
                     }
                 }
-                else if (et > 1)
+                else if (elapsed > 1)
                 {
                     movement.Magnitude = GameplayObjects._PLAYER_SPEED;
                     ParticleEffect pe = jumpScene.GetComponent("Jump Effect") as ParticleEffect;
-                    pe.AddParticle(psn, vel);
+                    pe.AddParticle(position, velocity);
                 }
                 // Faking a GameTime from elapsed effect time lets FaceEntity keep the camera on
                 // the ship every call.
-                GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(et));
+                GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(elapsed));
                 new FaceEntity(jumpEntity).Apply(gt, playerCamera);
             });
 
@@ -2432,25 +2428,25 @@ namespace RAD_Infinitum.Screens
 
             Entity playerShip = GameplayObjects.AddHumanFighterToScene(scene);
 
-            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity pt, float et, Vector3 psn, Vector3 vel)
+            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
                 // Explosion particles spawn at five points around the ship for three seconds.
-                if (et < 3)
+                if (elapsed < 3)
                 {
                     ParticleEffect pe = scene.GetComponent("Explosion") as ParticleEffect;
-                    pe.AddParticle((psn + new Vector3(0, 10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn + new Vector3(50, 10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn + new Vector3(0, 10, 50)), Vector3.Zero);
-                    pe.AddParticle((psn - new Vector3(50, -10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn - new Vector3(0, -10, 50)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(0, 10, 0)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(50, 10, 0)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(0, 10, 50)), Vector3.Zero);
+                    pe.AddParticle((position - new Vector3(50, -10, 0)), Vector3.Zero);
+                    pe.AddParticle((position - new Vector3(0, -10, 50)), Vector3.Zero);
                 }
-                GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(et));
+                GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(elapsed));
                 new FaceEntity(playerShip).Apply(gt, cameraEntity);
                 // The camera drifts outward 1% per call. For example, a start of 100 grows to
                 // about 110 after ten calls.
                 cameraEntity.Transform.Position *= 1.01f;
 
-                if (et > 4.5f)
+                if (elapsed > 4.5f)
                 {
                     SceneManager.RemoveScene(SceneObject.DEATH_SCENE);
                     // After death the game reloads AfterJumpScene, which the current level's
@@ -2466,7 +2462,7 @@ namespace RAD_Infinitum.Screens
                         SceneManager.PauseScene();
                     }
                 }
-                else if (et > 1.5f)
+                else if (elapsed > 1.5f)
                 {
                     // The ship is hidden after 1.5 s, while particles keep playing.
                     playerShip.Visible = false;
@@ -2574,19 +2570,19 @@ namespace RAD_Infinitum.Screens
             // close camera.
             carrierShip.Transform.Scale = new Vector3(50);
 
-            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity pt, float et, Vector3 psn, Vector3 vel)
+            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                if (et < 3)
+                if (elapsed < 3)
                 {
                     ParticleEffect pe = scene.GetComponent("Explosion") as ParticleEffect;
-                    pe.AddParticle((psn + new Vector3(0, 10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn + new Vector3(50, 10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn + new Vector3(0, 10, 50)), Vector3.Zero);
-                    pe.AddParticle((psn - new Vector3(50, -10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn - new Vector3(0, -10, 50)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(0, 10, 0)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(50, 10, 0)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(0, 10, 50)), Vector3.Zero);
+                    pe.AddParticle((position - new Vector3(50, -10, 0)), Vector3.Zero);
+                    pe.AddParticle((position - new Vector3(0, -10, 50)), Vector3.Zero);
                 }
                 cameraEntity.Transform.Position *= 1.01f;
-                if (et > 4.5f)
+                if (elapsed > 4.5f)
                 {
                     // The screen returns to the title and shows the win message on top.
                     ScreenManager.Load(false, null, new MainBackground(), new StartSplash());
@@ -2602,7 +2598,7 @@ namespace RAD_Infinitum.Screens
                         MessageBox.ShowMessageBox("CONGRATULATIONS YOU WON ON THE HARDEST DIFFICULTY!!!\n\nThank you for playing", ControllingPlayer);
                     }
                 }
-                else if (et > 1.5f)
+                else if (elapsed > 1.5f)
                 {
                     carrierShip.Visible = false;
                 }
@@ -2638,29 +2634,29 @@ namespace RAD_Infinitum.Screens
 
             Entity playerShip = GameplayObjects.AddHumanFighterToScene(scene);
 
-            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity pt, float et, Vector3 psn, Vector3 vel)
+            ParticleEffectComponent effect = new ParticleEffectComponent(delegate (Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                if (et < 3)
+                if (elapsed < 3)
                 {
                     ParticleEffect pe = scene.GetComponent("Explosion") as ParticleEffect;
-                    pe.AddParticle((psn + new Vector3(0, 10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn + new Vector3(50, 10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn + new Vector3(0, 10, 50)), Vector3.Zero);
-                    pe.AddParticle((psn - new Vector3(50, -10, 0)), Vector3.Zero);
-                    pe.AddParticle((psn - new Vector3(0, -10, 50)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(0, 10, 0)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(50, 10, 0)), Vector3.Zero);
+                    pe.AddParticle((position + new Vector3(0, 10, 50)), Vector3.Zero);
+                    pe.AddParticle((position - new Vector3(50, -10, 0)), Vector3.Zero);
+                    pe.AddParticle((position - new Vector3(0, -10, 50)), Vector3.Zero);
                 }
-                GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(et));
+                GameTime gt = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(elapsed));
                 new FaceEntity(playerShip).Apply(gt, cameraEntity);
                 cameraEntity.Transform.Position *= 1.01f;
 
-                if (et > 4.5f)
+                if (elapsed > 4.5f)
                 {
                     // After the survival death the game returns to the title and shows how many
                     // waves were reached.
                     ScreenManager.Load(false, null, new MainBackground(), new StartSplash());
                     MessageBox.ShowMessageBox("CONGRATULATIONS you survived " + GameplayObjects.WaveCounter + " waves. Can you do better?", ControllingPlayer);
                 }
-                else if (et > 1.5f)
+                else if (elapsed > 1.5f)
                 {
                     playerShip.Visible = false;
                 }
@@ -2768,19 +2764,19 @@ namespace RAD_Infinitum.Screens
             // cannot be destroyed.
             if (allowDestruction)
             {
-                cl.OnCollisionEnter += delegate (Collider co, Collider ot)
+                cl.OnCollisionEnter += delegate (Collider collider, Collider other)
                 {
                     // The stats are looked up on the entity that owns this collider. They exist
                     // only on entities cloned from _enemyCarrierTemplate, which adds
                     // EnemyStatistics.
-                    EnemyStatistics stats = co.Parent["EnemyStatistics"] as EnemyStatistics;
-                    CompositeCollider cpComp = co as CompositeCollider;
-                    if (stats != null && cpComp != null)
+                    EnemyStatistics stats = collider.Parent["EnemyStatistics"] as EnemyStatistics;
+                    CompositeCollider composite = collider as CompositeCollider;
+                    if (stats != null && composite != null)
                     {
                         // Every sub-collider touched in this contact adds its weight: bridge 20,
                         // engines 15, cannons 10, tail or wing 5. A bolt touching the bridge and
                         // one cannon at once counts 30.
-                        string[] cols = cpComp.CurrentlyColliding;
+                        string[] cols = composite.CurrentlyColliding;
                         int hitValue = 0;
                         for (int i = 0; i < cols.Length; i++)
                         {
@@ -2826,24 +2822,24 @@ namespace RAD_Infinitum.Screens
                         {
                             GameplayObjects.NextScene = SceneObject.VICTORY_SCENE;
                             GameplayObjects.AfterJumpScene = SceneObject.SCENE_8;
-                            co.Parent.Visible = false;
-                            co.Parent.Enabled = false;
+                            collider.Parent.Visible = false;
+                            collider.Parent.Enabled = false;
                             HUD.ShowEnemyDamage = false;
                         }
                     }
                     else
                     {
-                        co.Parent.Visible = false;
-                        co.Parent.Enabled = false;
+                        collider.Parent.Visible = false;
+                        collider.Parent.Enabled = false;
                         HUD.ShowEnemyDamage = false;
                     }
 
                     // Bolts and missiles are spent on impact, so each projectile is counted once
                     // instead of on every frame it overlaps.
-                    if (ot.Parent.Name.Equals("Bolt") || ot.Parent.Name.Equals("Missile"))
+                    if (other.Parent.Name.Equals("Bolt") || other.Parent.Name.Equals("Missile"))
                     {
-                        ot.Parent.Enabled = false;
-                        ot.Parent.Visible = false;
+                        other.Parent.Enabled = false;
+                        other.Parent.Visible = false;
                     }
                 };
             }
