@@ -58,7 +58,7 @@ namespace RAD_Infinitum
 
         private ShieldModel _shieldModel;
 
-        private GraphicsInstance _asteroid_Instance;
+        private GraphicsInstance _asteroidInstance;
         private GraphicsInstance _brokenCockpitInstance;
         private GraphicsInstance _brokenEngineInstance;
         private GraphicsInstance _brokenFuselageInstance;
@@ -95,7 +95,7 @@ namespace RAD_Infinitum
             // clone draws through that one shared instance, so later calls must not add it again.
             if (!scene.ContainsComponent("AsteroidInstance"))
             {
-                scene.AddComponent("AsteroidInstance", _instance._asteroid_Instance);
+                scene.AddComponent("AsteroidInstance", _instance._asteroidInstance);
             }
 
             // Clone the template, then attach the collider. Each clone gets its own collider and
@@ -231,10 +231,10 @@ namespace RAD_Infinitum
             scene.AddComponent("Explosion Smoke", smoke);
 
             //Smoke trail effect behind projectiles
-            SmokeParticleTrailEffect spte = new SmokeParticleTrailEffect();
-            spte.Settings.Duration = TimeSpan.FromSeconds(0.1);
-            spte.Settings.MaxParticles = 500;
-            scene.AddComponent("Projectile Smoke Trail", spte);
+            SmokeParticleTrailEffect smokeTrail = new SmokeParticleTrailEffect();
+            smokeTrail.Settings.Duration = TimeSpan.FromSeconds(0.1);
+            smokeTrail.Settings.MaxParticles = 500;
+            scene.AddComponent("Projectile Smoke Trail", smokeTrail);
 
             //The Jumping (blue smoke) effect added to the scene
             ExplosionParticleEffect jump = new ExplosionParticleEffect();
@@ -276,7 +276,7 @@ namespace RAD_Infinitum
         /// <param name="allies"></param>
         /// <param name="boltPool"></param>
         /// <returns></returns>
-        public static Entity AddEnemyDroneToScene(Scene scene, Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacals)
+        public static Entity AddEnemyDroneToScene(Scene scene, Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacles)
         {
             if (!scene.ContainsComponent("Enemy_Drone"))
             {
@@ -284,9 +284,9 @@ namespace RAD_Infinitum
             }
 
             Entity entity = _instance._enemyDroneTemplate.Clone();
-            // allies and obstacals are passed by ref into the decision tree, so the tree holds the
+            // allies and obstacles are passed by ref into the decision tree, so the tree holds the
             // caller's array variables rather than copies taken at this moment.
-            _instance.AddDroneAICore(entity, targets, ref allies, boltPool, ref obstacals, GameplayObjects._ENEMY_DRONE_SPEED);
+            _instance.AddDroneAICore(entity, targets, ref allies, boltPool, ref obstacles, GameplayObjects._ENEMY_DRONE_SPEED);
             _instance.AddDroneCollider(entity);
             scene.AddEntity(entity);
 
@@ -300,9 +300,9 @@ namespace RAD_Infinitum
         /// <param name="targets"></param>
         /// <param name="allies"></param>
         /// <param name="boltPool"></param>
-        /// <param name="obstacals"></param>
+        /// <param name="obstacles"></param>
         /// <returns></returns>
-        public static Entity AddFastEnemyDroneToScene(Scene scene, Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacals)
+        public static Entity AddFastEnemyDroneToScene(Scene scene, Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacles)
         {
             if (!scene.ContainsComponent("Enemy_Drone"))
             {
@@ -314,7 +314,7 @@ namespace RAD_Infinitum
                    
             // The speed here is 20 * 1.1 = 22, derived from the carrier speed rather than
             // _ENEMY_DRONE_SPEED.
-            _instance.AddDroneAICore(entity, targets, ref allies, boltPool, ref obstacals, _ENEMY_CARRIER_SPEED * 1.1f);
+            _instance.AddDroneAICore(entity, targets, ref allies, boltPool, ref obstacles, _ENEMY_CARRIER_SPEED * 1.1f);
             _instance.AddDroneCollider(entity);
             scene.AddEntity(entity);
 
@@ -483,8 +483,8 @@ namespace RAD_Infinitum
             _instance._shieldModel = new ShieldModel();
 
             //Create the instanced model objects
-            _instance._asteroid_Instance = new GraphicsInstance(content.Load<Model>("Models\\Asteroid"));
-            _instance._asteroid_Instance.SetEffect(instanceAmbiantLighting.Clone());
+            _instance._asteroidInstance = new GraphicsInstance(content.Load<Model>("Models\\Asteroid"));
+            _instance._asteroidInstance.SetEffect(instanceAmbiantLighting.Clone());
 
             _instance._brokenCockpitInstance = new GraphicsInstance(content.Load<Model>("Models\\broken_cockpit"));
             _instance._brokenCockpitInstance.SetEffect(instanceAmbiantLighting.Clone());
@@ -520,29 +520,29 @@ namespace RAD_Infinitum
             // Equals, not by type.
             _instance._asteroidEntity.Name = "Asteroid";
             ModelRenderer asteroidInstanceRenderer = new ModelRenderer();
-            asteroidInstanceRenderer.Set(new InstanceModel(_instance._asteroid_Instance));
+            asteroidInstanceRenderer.Set(new InstanceModel(_instance._asteroidInstance));
             _instance._asteroidEntity.Transform.Scale = new Vector3(100.0f);
             _instance._asteroidEntity.Add(asteroidInstanceRenderer);
 
             //Add the explosion effect component            
-            ParticleEffectComponent peae = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent asteroidExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                // The effect is looked up through pe.Scene at run time, so one template delegate
+                // The effect is looked up through owner.Scene at run time, so one template delegate
                 // works in whichever scene the clone lives in. A scene without "Explosion" gets no
                 // particles, but the component still times out.
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            peae.Enabled = false;
-            _instance._asteroidEntity.Add(peae);
+            asteroidExplosion.Enabled = false;
+            _instance._asteroidEntity.Add(asteroidExplosion);
            
 
             //The broken components of a damaged enemy fighter
@@ -554,21 +554,21 @@ namespace RAD_Infinitum
             brokenCockpitRenderer.Set(new InstanceModel(_instance._brokenCockpitInstance));
             _instance._brokenCockpitTemplate.Add(brokenCockpitRenderer);
 
-            ParticleEffectComponent peac = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent cockpitExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            peac.Enabled = false;
-            _instance._brokenCockpitTemplate.Add(peac);
+            cockpitExplosion.Enabled = false;
+            _instance._brokenCockpitTemplate.Add(cockpitExplosion);
 
 
             _instance._brokenEngineTemplate = new Entity();
@@ -579,21 +579,21 @@ namespace RAD_Infinitum
             brokenEngineRenderer.Set(new InstanceModel(_instance._brokenEngineInstance));
             _instance._brokenEngineTemplate.Add(brokenEngineRenderer);
 
-            ParticleEffectComponent peaf = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent engineExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            peaf.Enabled = false;
-            _instance._brokenEngineTemplate.Add(peaf);
+            engineExplosion.Enabled = false;
+            _instance._brokenEngineTemplate.Add(engineExplosion);
 
 
             _instance._brokenFuselageTemplate = new Entity();
@@ -604,21 +604,21 @@ namespace RAD_Infinitum
             brokenFuselageRenderer.Set(new InstanceModel(_instance._brokenFuselageInstance));
             _instance._brokenFuselageTemplate.Add(brokenFuselageRenderer);
 
-            ParticleEffectComponent peag = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent fuselageExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            peag.Enabled = false;
-            _instance._brokenFuselageTemplate.Add(peag);
+            fuselageExplosion.Enabled = false;
+            _instance._brokenFuselageTemplate.Add(fuselageExplosion);
 
 
             _instance._brokenWingTemplate = new Entity();
@@ -629,28 +629,28 @@ namespace RAD_Infinitum
             brokenWingRenderer.Set(new InstanceModel(_instance._brokenWingInstance));
             _instance._brokenWingTemplate.Add(brokenWingRenderer);
 
-            ParticleEffectComponent peaw = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent wingExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            peaw.Enabled = false;
-            _instance._brokenWingTemplate.Add(peaw);
+            wingExplosion.Enabled = false;
+            _instance._brokenWingTemplate.Add(wingExplosion);
 
 
             //The camera template
             _instance._cameraEntity = new Entity();
             _instance._cameraEntity.Name = "Camera";
-            CameraComponent cc = new CameraComponent();
-            _instance._cameraEntity.Add(cc);
+            CameraComponent cameraComponent = new CameraComponent();
+            _instance._cameraEntity.Add(cameraComponent);
                         
             //The enemy bolt template
             _instance._enemyBoltTemplate = new Entity();
@@ -686,21 +686,21 @@ namespace RAD_Infinitum
             enemyDroneRenderer.Set(new InstanceModel(_instance._enemyDroneInstance));
             _instance._enemyDroneTemplate.Add(enemyDroneRenderer);
                         
-            ParticleEffectComponent ped = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent droneExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            ped.Enabled = false;
-            _instance._enemyDroneTemplate.Add(ped);
+            droneExplosion.Enabled = false;
+            _instance._enemyDroneTemplate.Add(droneExplosion);
                         
             
             //The player's fighter blots template
@@ -743,18 +743,19 @@ namespace RAD_Infinitum
             _instance._friendlyMissileTemplate.Add(missileCollider);
 
 
-            // The smoke trail emits at p with velocity -v, so particles stream backwards from the
-            // missile's motion. It has no time limit and runs as long as it is enabled.
-            ParticleEffectComponent pemissile = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            // The smoke trail emits at position with velocity -velocity, so particles stream
+            // backwards from the missile's motion. It has no time limit and runs as long as it is
+            // enabled.
+            ParticleEffectComponent missileSmokeTrail = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect smoke = SceneManager.GetScene(pe.Scene).GetComponent("Projectile Smoke Trail") as ParticleEffect;
+                ParticleEffect smoke = SceneManager.GetScene(owner.Scene).GetComponent("Projectile Smoke Trail") as ParticleEffect;
                 if (smoke != null)
                 {
-                    smoke.AddParticle(p, -v);
+                    smoke.AddParticle(position, -velocity);
                 }
             });
-            pemissile.Enabled = false;
-            _instance._friendlyMissileTemplate.Add(pemissile);
+            missileSmokeTrail.Enabled = false;
+            _instance._friendlyMissileTemplate.Add(missileSmokeTrail);
             
             
             //The Player's fighter template
@@ -776,26 +777,26 @@ namespace RAD_Infinitum
             _instance._mineTemplate.Name = "Mine";
 
             ModelRenderer mineRenderer = new ModelRenderer();
-            InstanceModel im = new InstanceModel(_instance._mineInstance);
-            mineRenderer.Set(im);
+            InstanceModel mineModel = new InstanceModel(_instance._mineInstance);
+            mineRenderer.Set(mineModel);
             _instance._mineTemplate.Add(mineRenderer);
 
 
-            ParticleEffectComponent peaMine = new ParticleEffectComponent(delegate(Entity pe, float et, Vector3 p, Vector3 v)
+            ParticleEffectComponent mineExplosion = new ParticleEffectComponent(delegate(Entity owner, float elapsed, Vector3 position, Vector3 velocity)
             {
-                ParticleEffect explosion = SceneManager.GetScene(pe.Scene).GetComponent("Explosion") as ParticleEffect;
+                ParticleEffect explosion = SceneManager.GetScene(owner.Scene).GetComponent("Explosion") as ParticleEffect;
                 if (explosion != null)
                 {
-                    explosion.AddParticle(p, Vector3.Zero);
+                    explosion.AddParticle(position, Vector3.Zero);
                 }
 
-                if (et > 1.0f)
+                if (elapsed > 1.0f)
                 {
-                    pe.Enabled = false;
+                    owner.Enabled = false;
                 }
             });
-            peaMine.Enabled = false;
-            _instance._mineTemplate.Add(peaMine);
+            mineExplosion.Enabled = false;
+            _instance._mineTemplate.Add(mineExplosion);
 
             //Create a player shield template
             _instance._shieldTemplate = new Entity();
@@ -872,11 +873,11 @@ namespace RAD_Infinitum
                     AICore other = otherCollider.Parent["AICore"] as AICore;
                     if (other != null)
                     {
-                        MissileFiredBehaviour mfb = other["Main Behaviour"] as MissileFiredBehaviour;
-                        if (mfb != null)
+                        MissileFiredBehaviour firedBehaviour = other["Main Behaviour"] as MissileFiredBehaviour;
+                        if (firedBehaviour != null)
                         {
-                            mfb.Elapsed = 0.0f;
-                            mfb.Target = null;
+                            firedBehaviour.Elapsed = 0.0f;
+                            firedBehaviour.Target = null;
                             otherCollider.Parent.Enabled = false;
                             otherCollider.Parent.Visible = false;
                         }
@@ -943,11 +944,11 @@ namespace RAD_Infinitum
                     AICore other = otherCollider.Parent["AICore"] as AICore;
                     if (other != null)
                     {
-                        MissileFiredBehaviour mfb = other["Main Behaviour"] as MissileFiredBehaviour;
-                        if (mfb != null)
+                        MissileFiredBehaviour firedBehaviour = other["Main Behaviour"] as MissileFiredBehaviour;
+                        if (firedBehaviour != null)
                         {
-                            mfb.Elapsed = 0.0f;
-                            mfb.Target = null;
+                            firedBehaviour.Elapsed = 0.0f;
+                            firedBehaviour.Target = null;
                             otherCollider.Parent.Enabled = false;
                             otherCollider.Parent.Visible = false;
                         }
@@ -970,12 +971,12 @@ namespace RAD_Infinitum
         /// <param name="allies"></param>
         /// <param name="boltPool"></param>
         /// <returns></returns>
-        private AICore AddDroneAICore(Entity droneEntity, Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacals, float magnitude)
+        private AICore AddDroneAICore(Entity droneEntity, Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacles, float magnitude)
         {
             AICore ai = new AICore();
             // The drone speed reaches the decision tree as magnitude. The tree also decides what
             // the drone does with targets, allies, bolts and obstacles.
-            ai.DecisionTree = new EnemyDroneDecisionTree(targets, ref allies, boltPool, ref obstacals, magnitude);
+            ai.DecisionTree = new EnemyDroneDecisionTree(targets, ref allies, boltPool, ref obstacles, magnitude);
 
             OOBBehaviour oob = new OOBBehaviour();
             // When a drone leaves the bounds, its decision tree is switched to Regroup. The sender
@@ -988,8 +989,8 @@ namespace RAD_Infinitum
                     AICore ai2 = entity["AICore"] as AICore;
                     if (ai2 != null)
                     {
-                        EnemyDroneDecisionTree edt = ai2.DecisionTree as EnemyDroneDecisionTree;
-                        edt.State = EnemyState.Regroup;
+                        EnemyDroneDecisionTree decisionTree = ai2.DecisionTree as EnemyDroneDecisionTree;
+                        decisionTree.State = EnemyState.Regroup;
                     }
                 }
             };
@@ -1037,11 +1038,11 @@ namespace RAD_Infinitum
                     AICore ai = otherCollider.Parent["AICore"] as AICore;
                     if (ai != null)
                     {
-                        MissileFiredBehaviour mfb = ai["Main Behaviour"] as MissileFiredBehaviour;
-                        if (mfb != null)
+                        MissileFiredBehaviour firedBehaviour = ai["Main Behaviour"] as MissileFiredBehaviour;
+                        if (firedBehaviour != null)
                         {
-                            mfb.Elapsed = 0.0f;
-                            mfb.Target = null;
+                            firedBehaviour.Elapsed = 0.0f;
+                            firedBehaviour.Target = null;
                             otherCollider.Parent.Enabled = false;
                             otherCollider.Parent.Visible = false;
                             thisCollider.Parent.Remove("ProjectedSpriteRenderer");
@@ -1122,11 +1123,11 @@ namespace RAD_Infinitum
                     AICore other = otherCollider.Parent["AICore"] as AICore;
                     if (other != null)
                     {
-                        MissileFiredBehaviour mfb = other["Main Behaviour"] as MissileFiredBehaviour;
-                        if (mfb != null)
+                        MissileFiredBehaviour firedBehaviour = other["Main Behaviour"] as MissileFiredBehaviour;
+                        if (firedBehaviour != null)
                         {
-                            mfb.Elapsed = 0.0f;
-                            mfb.Target = null;
+                            firedBehaviour.Elapsed = 0.0f;
+                            firedBehaviour.Target = null;
                             otherCollider.Parent.Enabled = false;
                             otherCollider.Parent.Visible = false;
                         }
@@ -1183,8 +1184,8 @@ namespace RAD_Infinitum
             }
                         
             //Controls for slow movement when outside of boundary
-            OOBBehaviour oobb = new OOBBehaviour();
-            oobb.OutOfBoundsEvent += delegate(object sender, EventArgs e)
+            OOBBehaviour boundsBehaviour = new OOBBehaviour();
+            boundsBehaviour.OutOfBoundsEvent += delegate(object sender, EventArgs e)
             {
                 // The HUD flag is set on every out-of-bounds event and cleared only by
                 // InsideOfBoundsEvent.
@@ -1210,12 +1211,12 @@ namespace RAD_Infinitum
                     }
                 }
             };
-            oobb.InsideOfBoundsEvent += delegate(object sender, EventArgs e)
+            boundsBehaviour.InsideOfBoundsEvent += delegate(object sender, EventArgs e)
             {
                 HUD.PlayerOutOfBounds = false;
             };
 
-            ai.AddBehaviour("Limit", oobb);
+            ai.AddBehaviour("Limit", boundsBehaviour);
 
             //Controls for the UI Camera and Game Controller Input
             ai.AddBehaviour("Main", new PlayerControlDecisionBehaviour(controllingPlayer, cameraEntity, GameplayObjects._PLAYER_SPEED));

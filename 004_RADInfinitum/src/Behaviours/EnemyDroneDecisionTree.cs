@@ -21,7 +21,7 @@ namespace RAD_Infinitum.Behaviours
     private float _fleeTime;
     private float _magnitude;
     private MovementBehaviour _movementBehaviour;
-    private Entity[] _obstacals;
+    private Entity[] _obstacles;
     private EnemyState _state;
     private Entity[] _targets;
 
@@ -31,7 +31,7 @@ namespace RAD_Infinitum.Behaviours
     /// Allies and obstacles are taken by ref but held as copies of the reference; the pruned arrays
     /// assigned later stay local to this instance.
     /// </summary>
-    public EnemyDroneDecisionTree(Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacals, float magnitude)
+    public EnemyDroneDecisionTree(Entity[] targets, ref Entity[] allies, Entity[] boltPool, ref Entity[] obstacles, float magnitude)
     {
       _allies = allies;
       _boltPool = boltPool;
@@ -41,7 +41,7 @@ namespace RAD_Infinitum.Behaviours
       _fleeTime = 0f;
       _magnitude = magnitude;
       _movementBehaviour = new MovementBehaviour(magnitude);
-      _obstacals = obstacals;
+      _obstacles = obstacles;
       _state = EnemyState.Rest;
       _targets = targets;
     }
@@ -49,7 +49,7 @@ namespace RAD_Infinitum.Behaviours
     // IDecisionTreeNode
     public IDecisionTreeNode<Entity> Clone()
     {
-      return new EnemyDroneDecisionTree(_targets, ref _allies, _boltPool, ref _obstacals, _magnitude);
+      return new EnemyDroneDecisionTree(_targets, ref _allies, _boltPool, ref _obstacles, _magnitude);
     }
 
     // IDecisionTreeNode
@@ -77,12 +77,12 @@ namespace RAD_Infinitum.Behaviours
         _allies = enabled.ToArray();
         enabled.Clear();
 
-        for (int o = 0; o < _obstacals.Length; o++)
+        for (int o = 0; o < _obstacles.Length; o++)
         {
-          if (_obstacals[o].Enabled)
-            enabled.Add(_obstacals[o]);
+          if (_obstacles[o].Enabled)
+            enabled.Add(_obstacles[o]);
         }
-        _obstacals = enabled.ToArray();
+        _obstacles = enabled.ToArray();
         enabled.Clear();
 
         for (int t = 0; t < _targets.Length; t++)
@@ -132,7 +132,7 @@ namespace RAD_Infinitum.Behaviours
       {
         new Avoid(_magnitude, 1000.0f, _targets).Apply(gameTime, owner);
         new Avoid(_magnitude, 500.0f, _allies).Apply(gameTime, owner);
-        new Avoid(_magnitude, 50.0f, _obstacals).Apply(gameTime, owner);
+        new Avoid(_magnitude, 50.0f, _obstacles).Apply(gameTime, owner);
 
         _fleeTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
         if (_fleeTime >= 5.0f)
@@ -203,7 +203,7 @@ namespace RAD_Infinitum.Behaviours
 
         new Avoid(_magnitude, 150.0f, _targets).Apply(gameTime, owner);
         new Avoid(_magnitude, 250.0f, _allies).Apply(gameTime, owner);
-        new Avoid(_magnitude, 150.0f, _obstacals).Apply(gameTime, owner);
+        new Avoid(_magnitude, 150.0f, _obstacles).Apply(gameTime, owner);
       }
       else if (_state == EnemyState.Rest)
       {
@@ -220,7 +220,7 @@ namespace RAD_Infinitum.Behaviours
             _state = EnemyState.Attack;
         }
 
-        new Avoid(_magnitude, 150.0f, _obstacals).Apply(gameTime, owner);
+        new Avoid(_magnitude, 150.0f, _obstacles).Apply(gameTime, owner);
       }
 
       // Steering behaviours moved the position directly; it is read back as an aim point and
