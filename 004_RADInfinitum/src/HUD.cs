@@ -1014,17 +1014,17 @@ namespace RAD_Infinitum
                     int j = boundedMinX;
                     if (j >= boundedMinX && j <= boundedMaxX)
                     {
-                        Vector2 temp = new Vector2(j, i);
+                        Vector2 pixel = new Vector2(j, i);
 
                         // The circle test uses half the area's width as its radius. Only the part
                         // of the edge inside the round map is kept, not the part inside the
                         // rectangle.
-                        if (Vector2.Distance(temp, centrePoint) <= visibleArea.Width / 2f)
+                        if (Vector2.Distance(pixel, centrePoint) <= visibleArea.Width / 2f)
                         {
                             if (newPointOne == new Vector2(-10, -10))
-                                newPointOne = temp;
+                                newPointOne = pixel;
 
-                            newPointTwo = temp;
+                            newPointTwo = pixel;
                         }
                     }
                 }
@@ -1038,16 +1038,16 @@ namespace RAD_Infinitum
                     int j = (int)(slope * i + yIntercept);
                     if (j >= boundedMinY && j <= boundedMaxY)
                     {
-                        Vector2 temp = new Vector2(i, j);
+                        Vector2 pixel = new Vector2(i, j);
 
                         // This is the same circular clip as the vertical case. The first hit
                         // becomes the line start and the last hit becomes the line end.
-                        if (Vector2.Distance(temp, centrePoint) <= visibleArea.Width / 2f)
+                        if (Vector2.Distance(pixel, centrePoint) <= visibleArea.Width / 2f)
                         {
                             if (newPointOne == new Vector2(-10, -10))
-                                newPointOne = temp;
+                                newPointOne = pixel;
 
-                            newPointTwo = temp;
+                            newPointTwo = pixel;
                         }
                     }
                 }

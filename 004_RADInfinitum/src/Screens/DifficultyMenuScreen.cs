@@ -81,28 +81,28 @@ namespace RAD_Infinitum.Screens
         {
             // Squaring the transition position eases the slide: at 0.5 the offset is 0.25 of the
             // full distance.
-            float num = (float)Math.Pow((double)TransitionPosition, 2.0);
+            float transitionOffset = (float)Math.Pow(TransitionPosition, 2.0);
             Rectangle titleSafeArea = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
             // Entries start a quarter of the safe area's height above its bottom edge and stack
             // downward by each entry's height.
-            Vector2 vector = new Vector2(0f, (float)titleSafeArea.Y + titleSafeArea.Height - titleSafeArea.Height / 4f);
+            Vector2 position = new Vector2(0f, titleSafeArea.Y + titleSafeArea.Height - titleSafeArea.Height / 4f);
 
             for (int i = 0; i < EntryList.Count; i++)
             {
                 MenuEntry menuEntry = EntryList[i];
-                vector.X = titleSafeArea.X + titleSafeArea.Width / 2f;
+                position.X = titleSafeArea.X + titleSafeArea.Width / 2f;
                 if (ScreenState == ScreenState.Transition_On)
                 {
                     // Entries slide in from the left by up to 256 pixels and leave to the right by
                     // up to 512.
-                    vector.X = vector.X - (num * 256f);
+                    position.X = position.X - (transitionOffset * 256f);
                 }
                 else
                 {
-                    vector.X = vector.X + num * 512f;
+                    position.X = position.X + transitionOffset * 512f;
                 }
-                menuEntry.Position = vector;
-                vector.Y += menuEntry.GetHeight(this);
+                menuEntry.Position = position;
+                position.Y += menuEntry.GetHeight(this);
             }
         }
 
@@ -112,23 +112,23 @@ namespace RAD_Infinitum.Screens
         /// </summary>
         private void entry_Selected(object sender, PlayerIndexEventArgs e)
         {
-            TextMenuEntry obj = sender as TextMenuEntry;
+            TextMenuEntry entry = sender as TextMenuEntry;
 
-            if (obj != null)
+            if (entry != null)
             {
-                if (obj.Text.Equals("Easy"))
+                if (entry.Text.Equals("Easy"))
                 {
                     GameSettings.Difficulty = 0;
                 }
-                else if (obj.Text.Equals("Novice"))
+                else if (entry.Text.Equals("Novice"))
                 {
                     GameSettings.Difficulty = 1;
                 }
-                else if (obj.Text.Equals("Veteran"))
+                else if (entry.Text.Equals("Veteran"))
                 {
                     GameSettings.Difficulty = 2;
                 }
-                else if (obj.Text.Equals("Psychopath"))
+                else if (entry.Text.Equals("Psychopath"))
                 {
                     GameSettings.Difficulty = 3;
                 }

@@ -132,22 +132,22 @@ namespace RAD_Infinitum.Screens
             // All four entries share this handler, so dispatch relies on the entry text, and
             // renaming an entry in Load without changing the matching string here leaves that
             // entry doing nothing.
-            TextMenuEntry tme = sender as TextMenuEntry;
-            if (tme != null)
+            TextMenuEntry entry = sender as TextMenuEntry;
+            if (entry != null)
             {
-                if (tme.Text.Equals("Controls"))
+                if (entry.Text.Equals("Controls"))
                 {
                     _overlay = ScreenManager.ContentManager.Load<Texture2D>(@"Textures\ControllerLayout");
                 }
-                else if (tme.Text.Equals("How to"))
+                else if (entry.Text.Equals("How to"))
                 {
                     ScreenManager.AddScreen(new HowToScreen(), ControllingPlayer);
                 }
-                else if (tme.Text.Equals("Credits"))
+                else if (entry.Text.Equals("Credits"))
                 {
                     _overlay = ScreenManager.ContentManager.Load<Texture2D>(@"Textures\Credits");
                 }
-                else if (tme.Text.Equals("Back"))
+                else if (entry.Text.Equals("Back"))
                     ExitScreen();
             }
         }

@@ -98,9 +98,9 @@ namespace RAD_Infinitum.Screens
             howToLnk2.Selected +=entry_Selected;
             EntryList.Add(howToLnk2);
 
-            TextMenuEntry lnkSM = new TextMenuEntry("Survival mode");
-            lnkSM.Selected +=entry_Selected;
-            EntryList.Add(lnkSM);
+            TextMenuEntry survivalModeLnk = new TextMenuEntry("Survival mode");
+            survivalModeLnk.Selected +=entry_Selected;
+            EntryList.Add(survivalModeLnk);
 
             TextMenuEntry backLnk = new TextMenuEntry("Back");
             backLnk.Selected += entry_Selected;
