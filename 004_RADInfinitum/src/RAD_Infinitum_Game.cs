@@ -82,7 +82,7 @@ namespace RAD_Infinitum
             // instance looks the sound up by name.
             GameSettings.EngineBackground = AudioManager.CreateSoundInstance("Background", new SoundEffectInstanceSettings(1f, 0f, 0f, true));
 
-            AudioManager.AddSoundEffect("Explosion", Content.Load<SoundEffect>(@"Audio\explosion")); ;
+            AudioManager.AddSoundEffect("Explosion", Content.Load<SoundEffect>(@"Audio\explosion"));
             AudioManager.AddSoundEffect("FTL", Content.Load<SoundEffect>(@"Audio\ftl_jump"));
             AudioManager.AddSoundEffect("Laser", Content.Load<SoundEffect>(@"Audio\laser"));
 
@@ -105,7 +105,7 @@ namespace RAD_Infinitum
             AudioManager.Play(GameSettings.BackgroundMusic);
 
             // Caps the time step the collision system works with at 0.2 seconds.
-            CollisionManager.SetMaxElapsedTime(((0.2f)));
+            CollisionManager.SetMaxElapsedTime(0.2f);
         }
         #endregion
 
