@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -45,7 +44,7 @@ namespace RADInfinitum.Tests.Game
             Dictionary<string, Type> assets = new Dictionary<string, Type>();
             Regex load = new Regex(@"Load<(\w+)>\(\s*@?""(\w+)\\\\?(\S+?)""\s*\)");
             Regex literal = new Regex(@"@?""(Audio|Fonts|Textures|Messages|Models|Effects)\\\\?([\w-]+)""");
-            foreach (string file in Directory.GetFiles(SourceRoot(), "*.cs", SearchOption.AllDirectories).Where(f => Regex.IsMatch(f, @"[\\/]0\d\d_")))
+            foreach (string file in Directory.GetFiles(Path.Combine(SourceRoot(), "src"), "*.cs", SearchOption.AllDirectories))
             {
                 string code = File.ReadAllText(file);
                 foreach (Match match in load.Matches(code))
