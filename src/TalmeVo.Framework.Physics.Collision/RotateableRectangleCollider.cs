@@ -25,11 +25,10 @@ namespace TalmeVo.Framework.Physics.Collision
 				// reuse the same four edges.
 				if (_transformedBounds.Length != 4)
 				{
-					Matrix transformMatrix;
 					// XNA multiplies row vectors, so the leftmost factor applies first. Each point
 					// is moved to the centre, scaled, turned about Z, then placed. The parent's
 					// same chain runs afterwards. Only the Z rotation is used.
-					transformMatrix = Matrix.CreateTranslation(-Transform.Centre) *
+					Matrix transformMatrix = Matrix.CreateTranslation(-Transform.Centre) *
 						Matrix.CreateScale(Transform.Scale) *
 						Matrix.CreateRotationZ(Transform.Rotation.Z) *
 						Matrix.CreateTranslation(Transform.Position) *
@@ -40,15 +39,10 @@ namespace TalmeVo.Framework.Physics.Collision
 						Matrix.CreateTranslation(Parent.Transform.Position)
 						);
 
-					Vector2 topLeft;
-					Vector2 topRight;
-					Vector2 bottomLeft;
-					Vector2 bottomRight;
-
-					topLeft = new Vector2(_bounds.Left, _bounds.Top);
-					topRight = new Vector2(_bounds.Right, _bounds.Top);
-					bottomLeft = new Vector2(_bounds.Left, _bounds.Bottom);
-					bottomRight = new Vector2(_bounds.Right, _bounds.Bottom);
+					Vector2 topLeft = new Vector2(_bounds.Left, _bounds.Top);
+					Vector2 topRight = new Vector2(_bounds.Right, _bounds.Top);
+					Vector2 bottomLeft = new Vector2(_bounds.Left, _bounds.Bottom);
+					Vector2 bottomRight = new Vector2(_bounds.Right, _bounds.Bottom);
 					Vector2.Transform(ref topLeft, ref transformMatrix, out topLeft);
 					Vector2.Transform(ref topRight, ref transformMatrix, out topRight);
 					Vector2.Transform(ref bottomLeft, ref transformMatrix, out bottomLeft);
@@ -79,8 +73,7 @@ namespace TalmeVo.Framework.Physics.Collision
 
 		public override EntityComponent Clone()
 		{
-			RotateableRectangleCollider clonedComponent;
-			clonedComponent = new RotateableRectangleCollider();
+			RotateableRectangleCollider clonedComponent = new RotateableRectangleCollider();
 			CopyColliderProperties(clonedComponent);
 
 			// Only the local rectangle is copied. The clone keeps its own empty cache and computes
@@ -112,32 +105,19 @@ namespace TalmeVo.Framework.Physics.Collision
 		/// </summary>
 		public override bool Intersects(Collider other, bool loop)
 		{
-			RectangleCollider otherRectangleCollider;
-			EllipseCollider otherEllipseCollider;
-			RotateableRectangleCollider otherRotateableRectangleCollider;
-
-			otherRectangleCollider = other as RectangleCollider;
-			otherEllipseCollider = other as EllipseCollider;
-			otherRotateableRectangleCollider = other as RotateableRectangleCollider;
+			RectangleCollider otherRectangleCollider = other as RectangleCollider;
+			EllipseCollider otherEllipseCollider = other as EllipseCollider;
+			RotateableRectangleCollider otherRotateableRectangleCollider = other as RotateableRectangleCollider;
 
 			if (otherRectangleCollider != null)
 			{
-				BoundingLine[] bounds;
-				BoundingLine tempBounds;
-				float boundingTop;
-				float boundingBottom;
-				float boundingLeft;
-				float boundingRight;
+				BoundingLine[] bounds = Bounds;
+				float boundingTop = bounds[0].Top;
+				float boundingBottom = bounds[0].Bottom;
+				float boundingLeft = bounds[0].Left;
+				float boundingRight = bounds[0].Right;
 
-				bounds = Bounds;
-				tempBounds = bounds[0];
-				boundingTop = tempBounds.Top;
-				boundingBottom = tempBounds.Bottom;
-				boundingLeft = tempBounds.Left;
-				boundingRight = tempBounds.Right;
-
-				BoundingRectangle otherBounds;
-				otherBounds = otherRectangleCollider.Bounds;
+				BoundingRectangle otherBounds = otherRectangleCollider.Bounds;
 
 				// The extremes are gathered in the same pass as the edge tests, so an early return
 				// skips the box entirely.
@@ -169,29 +149,19 @@ namespace TalmeVo.Framework.Physics.Collision
 					}
 				}
 
-				BoundingRectangle bounding;
-				bounding = new BoundingRectangle(boundingLeft, boundingTop, boundingRight - boundingLeft, boundingBottom - boundingTop);
+				BoundingRectangle bounding = new BoundingRectangle(boundingLeft, boundingTop, boundingRight - boundingLeft, boundingBottom - boundingTop);
 
 				return bounding.Intersects(otherBounds);
 			}
 			else if (otherEllipseCollider != null)
 			{
-				BoundingLine[] bounds;
-				BoundingLine tempBounds;
-				float boundingTop;
-				float boundingBottom;
-				float boundingLeft;
-				float boundingRight;
+				BoundingLine[] bounds = Bounds;
+				float boundingTop = bounds[0].Top;
+				float boundingBottom = bounds[0].Bottom;
+				float boundingLeft = bounds[0].Left;
+				float boundingRight = bounds[0].Right;
 
-				bounds = Bounds;
-				tempBounds = bounds[0];
-				boundingTop = tempBounds.Top;
-				boundingBottom = tempBounds.Bottom;
-				boundingLeft = tempBounds.Left;
-				boundingRight = tempBounds.Right;
-
-				BoundingEllipse otherBounds;
-				otherBounds = otherEllipseCollider.Bounds;
+				BoundingEllipse otherBounds = otherEllipseCollider.Bounds;
 
 				for (int i = 0; i < bounds.Length; i++)
 				{
@@ -221,45 +191,26 @@ namespace TalmeVo.Framework.Physics.Collision
 					}
 				}
 
-				BoundingRectangle bounding;
-				bounding = new BoundingRectangle(boundingLeft, boundingTop, boundingRight - boundingLeft, boundingBottom - boundingTop);
+				BoundingRectangle bounding = new BoundingRectangle(boundingLeft, boundingTop, boundingRight - boundingLeft, boundingBottom - boundingTop);
 
 				return otherBounds.Intersects(bounding);
 			}
 			else if (otherRotateableRectangleCollider != null)
 			{
 				Vector2 intersectionPoint;
-				intersectionPoint = new Vector2();
 
-				BoundingLine[] boundsA;
-				BoundingLine[] boundsB;
-				boundsA = Bounds;
-				boundsB = otherRotateableRectangleCollider.Bounds;
+				BoundingLine[] boundsA = Bounds;
+				BoundingLine[] boundsB = otherRotateableRectangleCollider.Bounds;
 
-				BoundingLine tempBoundsA;
-				BoundingLine tempBoundsB;
-				tempBoundsA = boundsA[0];
-				tempBoundsB = boundsB[0];
+				float boundingATop = boundsA[0].Top;
+				float boundingABottom = boundsA[0].Bottom;
+				float boundingALeft = boundsA[0].Left;
+				float boundingARight = boundsA[0].Right;
 
-				float boundingATop;
-				float boundingABottom;
-				float boundingALeft;
-				float boundingARight;
-
-				float boundingBTop;
-				float boundingBBottom;
-				float boundingBLeft;
-				float boundingBRight;
-
-				boundingATop = tempBoundsA.Top;
-				boundingABottom = tempBoundsA.Bottom;
-				boundingALeft = tempBoundsA.Left;
-				boundingARight = tempBoundsA.Right;
-
-				boundingBTop = tempBoundsB.Top;
-				boundingBBottom = tempBoundsB.Bottom;
-				boundingBLeft = tempBoundsB.Left;
-				boundingBRight = tempBoundsB.Right;
+				float boundingBTop = boundsB[0].Top;
+				float boundingBBottom = boundsB[0].Bottom;
+				float boundingBLeft = boundsB[0].Left;
+				float boundingBRight = boundsB[0].Right;
 
 				// Every edge of this rectangle is tested against every edge of the other, 4 by 4,
 				// so 16 pair tests at most. The other's extremes are gathered again on each outer
@@ -315,10 +266,8 @@ namespace TalmeVo.Framework.Physics.Collision
 					}
 				}
 
-				BoundingRectangle boundingA;
-				BoundingRectangle boundingB;
-				boundingA = new BoundingRectangle(boundingALeft, boundingATop, boundingARight - boundingALeft, boundingABottom - boundingATop);
-				boundingB = new BoundingRectangle(boundingBLeft, boundingBTop, boundingBRight - boundingBLeft, boundingBBottom - boundingBTop);
+				BoundingRectangle boundingA = new BoundingRectangle(boundingALeft, boundingATop, boundingARight - boundingALeft, boundingABottom - boundingATop);
+				BoundingRectangle boundingB = new BoundingRectangle(boundingBLeft, boundingBTop, boundingBRight - boundingBLeft, boundingBBottom - boundingBTop);
 
 				return boundingA.Intersects(boundingB);
 			}
