@@ -69,7 +69,7 @@ namespace TalmeVo.Framework.ScreenManagement
             Vector2 position = _position - barSize / 2;
             Rectangle barBackgroundRectangle = new Rectangle((int) position.X, (int) position.Y, (int) barSize.X, (int) barSize.Y);
             // Fraction of the bar filled, e.g. 50 of 100 puts the thumb at the middle.
-            float barWidthPercent = ((float) _value / _maxValue) * 1f;
+            float barWidthPercent = (float) _value / _maxValue;
             // Thumb is 5 pixels wide, centred on the fill point, and extends 5 pixels above the
             // bar.
             Rectangle barForegroundRectangle = new Rectangle((int) (position.X - 2.5f + barSize.X * barWidthPercent), (int) (position.Y - 5), 5, 15);
