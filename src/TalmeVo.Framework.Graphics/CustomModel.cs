@@ -294,11 +294,6 @@ namespace TalmeVo.Framework.Graphics
             {
                 effect.Parameters[paramName].SetValue((string)val);
             }
-            else if (val is Texture2D)
-            {
-                // Texture2D is cast up because SetValue takes the base Texture type.
-                effect.Parameters[paramName].SetValue((Texture2D)val);
-            }
             else if (val is Texture)
             {
                 effect.Parameters[paramName].SetValue((Texture)val);
