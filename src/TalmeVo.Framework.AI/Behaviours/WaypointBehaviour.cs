@@ -92,8 +92,8 @@ namespace TalmeVo.Framework.AI.Behaviours
                 Vector3 position = owner.Transform.Position;
                 Vector3 rotation = owner.Transform.Rotation;
 
-                // Exact float equality is rarely true. Arrival usually happens through the overshoot
-                // check further down.
+                // Exact float equality is rarely true. Arrival usually happens through the
+                // overshoot check further down.
                 if (position == destination)
                 {
                     _waypoints.Dequeue();
